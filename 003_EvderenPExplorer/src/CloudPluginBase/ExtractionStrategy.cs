@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using Evderen.PExplorer.Core.Graph;
+
+namespace Evderen.PExplorer.CloudPluginBase
+{
+    public interface ExtractionStrategy
+    {
+        List<MappingItem> GetMappingItems(Artifact a);
+    }
+}

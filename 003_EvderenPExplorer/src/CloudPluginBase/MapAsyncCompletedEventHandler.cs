@@ -1,0 +1,4 @@
+namespace Evderen.PExplorer.CloudPluginBase
+{
+    public delegate void MapAsyncCompletedEventHandler(ProcessingResult res);   
+}

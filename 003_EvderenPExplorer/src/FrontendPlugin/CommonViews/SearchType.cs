@@ -1,0 +1,9 @@
+namespace Evderen.PExplorer.FrontendPlugin.CommonViews
+{
+    public enum SearchType
+    {
+        DESKTOP,
+        WEB,
+        DEFAULT
+    }
+}

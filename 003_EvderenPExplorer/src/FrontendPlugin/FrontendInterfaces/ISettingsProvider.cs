@@ -1,0 +1,9 @@
+using System.Windows.Controls;
+
+namespace Evderen.PExplorer.FrontendPlugin.FrontendInterfaces
+{
+    public interface ISettingsProvider
+    {
+        Control SettingsControl { get; }
+    }
+}

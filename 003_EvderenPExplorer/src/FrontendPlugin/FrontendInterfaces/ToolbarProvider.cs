@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace Evderen.PExplorer.FrontendPlugin.FrontendInterfaces
+{
+    public interface ToolbarProvider
+    {
+        string[] GetToolbarNames();
+
+        ToolbarWrapper GetToolbar(string name, FrameworkElement parent);
+    }
+}

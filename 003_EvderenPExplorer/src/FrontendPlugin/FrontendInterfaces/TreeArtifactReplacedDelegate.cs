@@ -1,0 +1,6 @@
+using Evderen.PExplorer.Core.Graph;
+
+namespace Evderen.PExplorer.FrontendPlugin.FrontendInterfaces
+{
+    public delegate void TreeArtifactReplacedDelegate(TreeArtifact oldArtifact, TreeArtifact newArtifact);
+}

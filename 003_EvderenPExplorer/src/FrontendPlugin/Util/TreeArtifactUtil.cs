@@ -1,0 +1,37 @@
+using System;
+using Evderen.PExplorer.FrontendPlugin.FrontendInterfaces;
+
+namespace Evderen.PExplorer.FrontendPlugin.Util
+{
+    public static class TreeArtifactUtil
+    {
+        public static TreeArtifact GetNextArtifact(TreeArtifact art, TreeArtifact parent)
+        {
+            if (parent.Children == null)
+            {
+                return parent;
+            }
+            int count = ArtifactIconHelper.GetVisibleChildrenCount(parent.MyArtifact);
+            if (count < 2)
+            {
+                return parent;
+            }
+            int num = 0;
+            for (int i = 0; i < count; i++)
+            {
+                TreeArtifact current = parent.Children[i];
+                if (current.Equals(art))
+                {
+                    num = i;
+                    break;
+                }
+            }
+            if (num + 1 < count)
+            {
+                return parent.Children[num + 1];
+            }
+            return parent.Children[num - 1];
+        }
+
+    }
+}
