@@ -204,6 +204,38 @@ namespace SaveToBMP
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(207)]
         virtual public extern void SaveToBMP([In()] [MarshalAs(UnmanagedType.BStr)] string FileName, [In()] [Optional()] TxPixelFormat PixelFormat);
+        
+        virtual public extern event IMetaTreeXEvents_OnClickEventHandler OnClick;
+        
+        virtual public extern event IMetaTreeXEvents_OnEndMovingEventHandler OnEndMoving;
+        
+        virtual public extern event IMetaTreeXEvents_OnMovingEventHandler OnMoving;
+        
+        virtual public extern event IMetaTreeXEvents_OnStartMovingEventHandler OnStartMoving;
+        
+        virtual public extern event IMetaTreeXEvents_OnSelectEventHandler OnSelect;
+        
+        virtual public extern event IMetaTreeXEvents_OnUnselectEventHandler OnUnselect;
+        
+        virtual public extern event IMetaTreeXEvents_OnInfoTipEventHandler OnInfoTip;
+        
+        virtual public extern event IMetaTreeXEvents_OnCollapsedEventHandler OnCollapsed;
+        
+        virtual public extern event IMetaTreeXEvents_OnCollapsingEventHandler OnCollapsing;
+        
+        virtual public extern event IMetaTreeXEvents_OnDblClickEventHandler OnDblClick;
+        
+        virtual public extern event IMetaTreeXEvents_OnDeletionEventHandler OnDeletion;
+        
+        virtual public extern event IMetaTreeXEvents_OnExpandedEventHandler OnExpanded;
+        
+        virtual public extern event IMetaTreeXEvents_OnExpandingEventHandler OnExpanding;
+        
+        virtual public extern event IMetaTreeXEvents_OnMouseDownEventHandler OnMouseDown;
+        
+        virtual public extern event IMetaTreeXEvents_OnMouseMoveEventHandler OnMouseMove;
+        
+        virtual public extern event IMetaTreeXEvents_OnMouseUpEventHandler OnMouseUp;
     }
     
     [Guid("67E6698A-F81A-11D6-BC0F-F7B40157DC26")]

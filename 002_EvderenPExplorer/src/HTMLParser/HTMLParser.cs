@@ -39,6 +39,8 @@ namespace Evderen.PExplorer.HTMLParser
         /// leaves out stylesheets, common images and the favicon.
         /// </summary>
         private static readonly string[] IgnoreListEnd = new string[] { ".css", ".png", ".jpg", ".bmp", "favicon.ico" };
+        // Legacy code pages (windows-1251, koi8-r, ...) decode only once this provider is registered.
+        static HTMLParser() { Encoding.RegisterProvider(CodePagesEncodingProvider.Instance); }
         public static String[] GetLinks(String source, String baseUrl)
         {
             var links = new List<String>();

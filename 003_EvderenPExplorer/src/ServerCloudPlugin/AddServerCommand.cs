@@ -2,7 +2,6 @@ using System;
 using Evderen.PExplorer.Core.Graph;
 using Evderen.PExplorer.Core.Impl;
 using Evderen.PExplorer.Core.Plugins;
-using Evderen.PExplorer.Core.Properties;
 using Evderen.PExplorer.FrontendPlugin.FrontendInterfaces;
 using Evderen.PExplorer.TagCloudPlugin;
 using System.Windows;

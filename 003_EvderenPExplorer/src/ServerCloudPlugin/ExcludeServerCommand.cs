@@ -3,7 +3,6 @@ using System.Linq;
 using Evderen.PExplorer.Core.Graph;
 using Evderen.PExplorer.Core.Impl;
 using Evderen.PExplorer.Core.Plugins;
-using Evderen.PExplorer.Core.Properties;
 using Evderen.PExplorer.FrontendPlugin.FrontendInterfaces;
 using Evderen.PExplorer.TagCloudPlugin;
 using Evderen.PExplorer.TagCloudPlugin.CloudPluginBase;

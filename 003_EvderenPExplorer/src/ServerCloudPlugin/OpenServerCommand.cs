@@ -1,7 +1,6 @@
 using Evderen.PExplorer.Core.Graph;
 using Evderen.PExplorer.Core.Impl;
 using Evderen.PExplorer.Core.Plugins;
-using Evderen.PExplorer.Core.Properties;
 using Evderen.PExplorer.FrontendPlugin.FrontendInterfaces;
 using Evderen.PExplorer.TagCloudPlugin;
 using Evderen.PExplorer.TagCloudPlugin.CloudPluginBase;

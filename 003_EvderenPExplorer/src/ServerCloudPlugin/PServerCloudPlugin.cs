@@ -9,7 +9,6 @@ using Evderen.PExplorer.Core.Util;
 using Evderen.PExplorer.Core.Plugins;
 using Evderen.PExplorer.Core.BackendInterfaces;
 
-using Evderen.PExplorer.Core.Plugins.ProcessingPlugin;
 
 using FEI = Evderen.PExplorer.FrontendPlugin.FrontendInterfaces;
 

@@ -11,7 +11,6 @@ using Evderen.PExplorer.Collections;
 using Evderen.PExplorer.Controls;
 using Evderen.PExplorer.FrontendPlugin; 
 using core = Evderen.PExplorer.Core; 
-using Evderen.PExplorer.Core.Backend; 
 using Evderen.PExplorer.Core.Plugins; 
 using Evderen.PExplorer.FrontendPlugin.FrontendInterfaces; 
 using Evderen.PExplorer.Controls.Util; 

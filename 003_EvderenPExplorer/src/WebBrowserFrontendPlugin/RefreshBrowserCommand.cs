@@ -2,7 +2,6 @@ using System;
 using System.Windows; 
 using System.Windows.Forms; 
 using Evderen.PExplorer.Core; 
-using Evderen.PExplorer.Core.Backend; 
 using Evderen.PExplorer.Core.Graph; 
 using Evderen.PExplorer.Core.Plugins; 
 using core = Evderen.PExplorer.Core; 

@@ -26,6 +26,8 @@ namespace Evderen.PExplorer.Controls.Util
 
             PNavigatorCommands.NewSearch = new RoutedCommand( "New Search...", ownerType );
 
+            PNavigatorCommands.Exit = new RoutedCommand( "Exit", ownerType );
+
             keyGestures = new InputGestureCollection();
             keyGestures.Add( new KeyGesture( Key.Back ) );
             keyGestures.Add( new KeyGesture( Key.Left, ModifierKeys.Alt ) );
@@ -70,6 +72,15 @@ namespace Evderen.PExplorer.Controls.Util
         /// Close current tab.
         /// </summary>
         public static RoutedCommand CloseTab
+        {
+            get;
+            private set;
+        }
+
+        /// <summary>
+        /// Exits the application.
+        /// </summary>
+        public static RoutedCommand Exit
         {
             get;
             private set;

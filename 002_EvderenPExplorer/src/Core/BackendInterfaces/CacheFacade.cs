@@ -18,6 +18,9 @@ namespace Evderen.PExplorer.Core.BackendInterfaces
         void Enqueue(Artifact item, ElementUpdateKind kind, int depth, bool highPriority);
         void Enqueue(IEnumerable<Artifact> items, ElementUpdateKind kind, int depth, bool highPriority);
 
+        void Enqueue(Artifact item, ElementUpdateKind kind) { Enqueue(item, kind, 0, false); }
+        void Enqueue(IEnumerable<Artifact> items, ElementUpdateKind kind) { Enqueue(items, kind, 0, false); }
+
         void Join();
 
         bool IsInCache(Element item, ElementUpdateKind kind);

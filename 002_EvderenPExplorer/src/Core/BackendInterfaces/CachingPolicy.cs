@@ -13,6 +13,8 @@ namespace Evderen.PExplorer.Core.BackendInterfaces
         UntilRefresh = 2,
         Forever = 3,
         ForeverAndKeep = 4,
+        None = Never,
+        Parallel = UntilRefresh,
     }
     public interface CachingPolicy
     {

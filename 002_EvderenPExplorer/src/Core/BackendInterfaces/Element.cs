@@ -35,7 +35,12 @@ namespace Evderen.PExplorer.Core.BackendInterfaces
         /// <summary>
         /// All has the value 7 and covers every part at once.
         /// </summary>
-        All = Self | Attributes | Connections
+        All = Self | Attributes | Connections,
+
+        Children = Connections, Connectivity = Connections, Recursive = Connections, GraphStructureChange = Connections,
+        RemoteChildren = Connections, UpdateParent = Connections, ChildrenOnly = Connections, New = Self,
+        Neighborhood = All, Other = All, User = All,
+        Properties = Attributes, AttributeChanged = Attributes, Content = Attributes, Object = Self | Attributes
     }
 
     /// <summary>
@@ -74,5 +79,8 @@ namespace Evderen.PExplorer.Core.BackendInterfaces
         /// and Fetched 8, so All is 15.
         /// </summary>
         All = Added | Deleted | Updated | Fetched,
+
+        Complete = Fetched, DatabaseResult = Fetched, ArtifactAdded = Added, ByGraph = Deleted,
+        ByBackend = Updated, CacheUpdate = Updated, Changed = Updated, Notify = Updated, UpdateHeard = Updated,
     }
 }

@@ -38,6 +38,7 @@ namespace Evderen.PExplorer.Core.Graph
         void AddNodeFromHead(Artifact item, Artifact parent);
         void AddPlugin(Plugin p);
 
+        void Refresh(Artifact item, ElementUpdateKind kind) { Refresh(item, kind, 0, false); }
         void Refresh(Artifact item, ElementUpdateKind kind, int depth);
         Artifact FindArtifact(string url, string type);
         void Refresh(Artifact item, ElementUpdateKind kind, int depth, bool synchronous);

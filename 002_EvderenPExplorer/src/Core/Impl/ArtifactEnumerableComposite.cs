@@ -183,7 +183,7 @@ namespace Evderen.PExplorer.Core.Impl {
     }
 
     bool ICollection<Artifact>.Contains(Artifact item) {
-      foreach (ArtifactEnumerable wrapper in wrappers) {
+      foreach (IArtifactEnumerable wrapper in wrappers) {
         if (((ICollection<Artifact>) wrapper).Contains(item)) {
           return true;
         }
@@ -208,7 +208,7 @@ namespace Evderen.PExplorer.Core.Impl {
     int ICollection<Artifact>.Count {
       get {
         int count = 0;
-        foreach (ArtifactEnumerable wrapper in wrappers) {
+        foreach (IArtifactEnumerable wrapper in wrappers) {
           count += ((ICollection<Artifact>) wrapper).Count;
         }
         return count;

@@ -42,6 +42,23 @@ namespace Evderen.PExplorer.Core.Impl
         {
             return relationTypes;
         }
+
+        public Relation CreateRelation(Artifact source, Artifact dest, RelationType type)
+        {
+            Relation relation = new Relation(type.Name, source, dest);
+            source.Relations.Add(relation);
+            return relation;
+        }
+
+        public Relation[] GetRelations(Artifact item)
+        {
+            return item.Relations.ToArray();
+        }
+
+        public Relation[] GetSubtreeRelations(Artifact item)
+        {
+            return ProjectGraph.EmptyRelations;
+        }
         #endregion
     }
 }

@@ -66,7 +66,7 @@ namespace Evderen.PExplorer.Core.Impl {
       return coll;
     }
 
-    Artifact ArtifactCreator.Create(string newName, ArtifactType type, string uri, Artifact after,
+    public Artifact Create(string newName, ArtifactType type, string uri, Artifact after,
                                     RelationType conectionType,
                                     Dictionary<string, object> attributes) {
       Artifact created = Provider.Create(newName, type, uri, after, conectionType, attributes);
@@ -108,11 +108,15 @@ namespace Evderen.PExplorer.Core.Impl {
       Provider.AddPlugin(p);
     }
 
-    void IProjectGraph.Refresh(Artifact item, ElementUpdateKind kind, int depth) {
+    public void Refresh(Artifact item, ElementUpdateKind kind) {
+      Refresh(item, kind, 0, false);
+    }
+
+    public void Refresh(Artifact item, ElementUpdateKind kind, int depth) {
       Provider.Refresh(item, kind, depth);
     }
 
-    void IProjectGraph.Refresh(Artifact item, ElementUpdateKind kind, int depth, bool synchronous) {
+    public void Refresh(Artifact item, ElementUpdateKind kind, int depth, bool synchronous) {
       Provider.Refresh(item, kind, depth, synchronous);
     }
 

@@ -13,12 +13,6 @@ namespace Evderen.PExplorer.Core.Plugins
     public interface Command
 	{
         /// <summary>
-        /// Gets the command name.
-        /// </summary>
-        /// <value>The name of the command.</value>
-		string CommandName { get; }
-
-        /// <summary>
         /// Gets the text associated with this command.
         /// </summary>
         /// <value>The text.</value>
@@ -37,6 +31,11 @@ namespace Evderen.PExplorer.Core.Plugins
         /// <param name="item">Item.</param>
         void ExecuteOn(Element item);
 	}
+
+    public interface CommandEx : Command
+    {
+        object Sender { get; set; }
+    }
 
 	public abstract class PartialCommand : Command
 	{

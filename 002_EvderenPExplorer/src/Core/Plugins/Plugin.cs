@@ -16,6 +16,8 @@ namespace Evderen.PExplorer.Core.Plugins
     {
         Global = 0,
         Tab = 1,
+        Inherited = Global, LocalUser = Global, UserMachine = Global,
+        Pane = Tab, TabGroup = Tab,
     }
 
     public interface IPropertyProvider

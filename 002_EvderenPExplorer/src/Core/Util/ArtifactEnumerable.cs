@@ -215,7 +215,7 @@ namespace Evderen.PExplorer.Core.Util {
       }
 
       //Debug: Anzahl der insgesamt angeforderten ergebnisse stimmt nicht
-      if (fetched.Length == 0 && fetched.Length < (pageLastIndex - pageFirstIndex + 1)) {
+      if (fetched.Length < (pageLastIndex - pageFirstIndex + 1)) {
         total = pageFirstIndex + fetched.Length;
         pageLastIndex = total -1;
       }

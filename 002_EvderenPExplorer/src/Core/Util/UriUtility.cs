@@ -11,7 +11,7 @@ namespace Evderen.PExplorer.Core.Util
     /// </summary>
     public class UriUtility
     {
-        public const string urlPrefixRegex = "(http)|(https)|(ftp)://";
+        public const string urlPrefixRegex = "(http|https|ftp)://";
         public const string httpPrefix = @"http://";
         private const string wwwPrefix = "www.";
 
@@ -74,13 +74,13 @@ namespace Evderen.PExplorer.Core.Util
             Uri u2 = new Uri(uri2);
             if (wwwFix && (!u1.Host.StartsWith(wwwPrefix)))
             {
-                u1 = new Uri("http://www." + u1.Host + u1.GetLeftPart(UriPartial.Query));
+                u1 = new Uri("http://www." + u1.Host + u1.PathAndQuery);
             }
             if (wwwFix && (!u2.Host.StartsWith(wwwPrefix)))
             {
-                u2 = new Uri("http://www." + u2.Host + u2.GetLeftPart(UriPartial.Query));
+                u2 = new Uri("http://www." + u2.Host + u2.PathAndQuery);
             }
-            return 0 == Uri.Compare(u1, u2, UriComponents.Fragment, UriFormat.Unescaped, StringComparison.InvariantCultureIgnoreCase);
+            return 0 == Uri.Compare(u1, u2, UriComponents.Host | UriComponents.PathAndQuery, UriFormat.Unescaped, StringComparison.InvariantCultureIgnoreCase);
         }
 
         /// <summary>

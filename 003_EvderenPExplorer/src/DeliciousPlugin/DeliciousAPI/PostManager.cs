@@ -3,7 +3,6 @@ using System.Net;
 using System.Web;
 using Evderen.PExplorer.Core.Util;
 using Evderen.PExplorer.Core.BackendInterfaces;
-using Evderen.PExplorer.Core.GUI.Utility;
 using Evderen.PExplorer.DeliciousPlugin.DeliciousAPI.ResultSets;
 using System.Threading;
 

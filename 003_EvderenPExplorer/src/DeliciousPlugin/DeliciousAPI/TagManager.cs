@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Evderen.PExplorer.Core.GUI.Utility;
 using Evderen.PExplorer.DeliciousPlugin.DeliciousAPI.ResultSets;
 
 namespace Evderen.PExplorer.DeliciousPlugin.DeliciousAPI

@@ -8,7 +8,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Effects; 
 
 using Evderen.PExplorer.Core; 
-using Evderen.PExplorer.Core.Backend; 
 using Evderen.PExplorer.Core.Graph; 
 using Evderen.PExplorer.Core.Util; 
 using Evderen.PExplorer.Controls.Util;

@@ -5,7 +5,7 @@ using Evderen.PExplorer.Core.Graph;
 
 namespace Evderen.PExplorer.Core.Impl.Cache {
     class ArtifactCache {
-        internal enum ElementState {Uninitialized, Ready, Fetching}
+        internal enum ElementState {Uninitialized, Ready, Fetching, NotInitialized = Uninitialized, NotFetched = Uninitialized}
 
         readonly private IDictionary<Element, ArtifactCacheItem> artifacts = new Dictionary<Element, ArtifactCacheItem>();
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Windows.Threading;
 using Amib.Threading;
 using Evderen.PExplorer.Core.BackendInterfaces;
 using Evderen.PExplorer.Core.Graph;
-using Evderen.PExplorer.Core.Properties;
 using Evderen.PExplorer.Core.Util;
 
 namespace Evderen.PExplorer.Core.Impl.Cache
@@ -216,7 +214,7 @@ namespace Evderen.PExplorer.Core.Impl.Cache
         {
             ArtifactEnumerable ae = wrapped as ArtifactEnumerable;
             if (ae != null)
-                return new CahcedEnumerator(ae.GetEnumerator() as ArtifactEnumerable.Enumerator, this);
+                return new CahcedEnumerator(((IEnumerable<Artifact>) ae).GetEnumerator() as ArtifactEnumerable.Enumerator, this);
             else
             return wrapped.GetEnumerator();
         }

@@ -46,7 +46,7 @@ namespace Evderen.PExplorer.Core.Impl.Cache
 
         bool FetcherFacade.EnablePrefetch
         {
-            get { return !enablePrefetch; }
+            get { return enablePrefetch; }
             set { enablePrefetch = value; }
         }
 
