@@ -52,6 +52,8 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
                 if( Resources["normal"] != null )
                     Resources.Remove("normal");
                 Resources.Add("normal", value);
+                if( !IsMouseOver && !IsStayPressed )
+                    Content = value;
             }
         }
         public Image HighlightedState

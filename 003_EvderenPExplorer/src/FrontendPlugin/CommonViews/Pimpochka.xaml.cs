@@ -209,7 +209,7 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
     internal void PrefetchNextResults()
     {
       PrefetchNextResultsDelegate pd = new PrefetchNextResultsDelegate(PrefetchNextResultsReal);
-      pd.BeginInvoke(null, null);
+      System.Threading.ThreadPool.QueueUserWorkItem(state => pd());
     }
 
     private void PrefetchNextResultsReal()

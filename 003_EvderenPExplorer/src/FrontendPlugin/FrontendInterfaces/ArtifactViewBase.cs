@@ -4,7 +4,6 @@ namespace Evderen.PExplorer.FrontendPlugin.FrontendInterfaces
     using Evderen.PExplorer.Core.Graph;
     using Evderen.PExplorer.Core.Plugins;
     using Evderen.PExplorer.Core.Util;
-    using Evderen.PExplorer.Frontend.Display;
     using System;
     using System.Collections.Generic;
     using System.Drawing;

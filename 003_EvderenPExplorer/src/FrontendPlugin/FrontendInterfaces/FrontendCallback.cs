@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Evderen.PExplorer.Core.Graph;
 using Evderen.PExplorer.Core.Plugins;
 using Evderen.PExplorer.Core.BackendInterfaces;
-using Evderen.PExplorer.FrontendPlugin.CommonControls;
 using System.Collections;
 using System.Windows.Threading;
 
