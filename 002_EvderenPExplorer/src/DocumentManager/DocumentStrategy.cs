@@ -367,7 +367,7 @@ namespace Evderen.PExplorer.DocumentManager
 
         public PlainTextStrategy()
         {
-            if( PlainTextStrategy.myIcon == null )
+            if( PlainTextStrategy.myIcon == null && OperatingSystem.IsWindows() ) // System.Drawing and WPF load only on Windows
             {
                 PlainTextStrategy.myIcon = Core.Resources.txt16;
                 PlainTextStrategy.myIconName = "txtIconName";
@@ -462,7 +462,7 @@ namespace Evderen.PExplorer.DocumentManager
 
         public PdfStrategy()
         {
-            if( PdfStrategy.myIcon == null )
+            if( PdfStrategy.myIcon == null && OperatingSystem.IsWindows() ) // System.Drawing and WPF load only on Windows
             {
                 PdfStrategy.myIcon = Core.Resources.pdf16;
                 PdfStrategy.myIconName = "pdfIconName";
@@ -577,9 +577,12 @@ namespace Evderen.PExplorer.DocumentManager
 
         static ExcelStrategy()
         {
-            ExcelStrategy.myIcon = Core.Resources.xls16;
-            ExcelStrategy.myIconName = "xlsIconName";
-            RegisterIcon( ExcelStrategy.myIconName, ExcelStrategy.myIcon );
+            if( OperatingSystem.IsWindows() ) // System.Drawing and WPF load only on Windows
+            {
+                ExcelStrategy.myIcon = Core.Resources.xls16;
+                ExcelStrategy.myIconName = "xlsIconName";
+                RegisterIcon( ExcelStrategy.myIconName, ExcelStrategy.myIcon );
+            }
 
             excelInfoExtractor = new ExcelInfoExtractor();
             excelVersion =
