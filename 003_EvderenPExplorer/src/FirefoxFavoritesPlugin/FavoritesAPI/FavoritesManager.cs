@@ -4,6 +4,7 @@ using System.IO;
 using System.Data;
 using Evderen.PExplorer.Collections;
 using Evderen.PExplorer.Core.Util;
+using Evderen.PExplorer.FirefoxFavoritesPlugin.Properties;
 
 namespace Evderen.PExplorer.FirefoxFavoritesPlugin.FavoritesAPI
 {
@@ -149,9 +150,15 @@ namespace Evderen.PExplorer.FirefoxFavoritesPlugin.FavoritesAPI
         {
             try
             {
+                // the BookmarksFile setting names the file; left empty, the profile folder's file is taken
+                string settingFile = FirefoxFavoritesSettings.Default.BookmarksFile;
+                if (!string.IsNullOrEmpty(settingFile))
+                {
+                    return File.Exists(settingFile) ? settingFile : null;
+                }
                 string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                string profileDir = PLinq.FirstOrDefault(Directory.GetDirectories(path + "\\Mozilla\\Firefox\\Profiles"), x => x.EndsWith("default"));
-                string bookmarkFile = PLinq.FirstOrDefault(Directory.GetFiles(profileDir), x => x.EndsWith("\\bookmarks.html"));
+                string profileDir = PLinq.FirstOrDefault(Directory.GetDirectories(Path.Combine(path, "Mozilla", "Firefox", "Profiles")), x => x.EndsWith("default"));
+                string bookmarkFile = PLinq.FirstOrDefault(Directory.GetFiles(profileDir), x => x.EndsWith(Path.DirectorySeparatorChar + "bookmarks.html"));
                 return bookmarkFile;
             }
             catch (Exception x)
