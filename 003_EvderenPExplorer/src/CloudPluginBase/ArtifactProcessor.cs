@@ -19,6 +19,8 @@ namespace Evderen.PExplorer.CloudPluginBase
 
         private static char[] seps = new char[] { ' ', '_', '/', '\\', '\'', '.', ',' };
         private static CloudPluginBaseArtifactView view;
+        // Tells without reading view whether Init ran; reading view loads the WPF view types.
+        private static bool hasView;
         
         #endregion
 
@@ -38,6 +40,7 @@ namespace Evderen.PExplorer.CloudPluginBase
         public static void Init(CloudPluginBaseArtifactView View)
         {
             view = View;
+            hasView = true;
         }
 
         #region -- Properties --        
@@ -45,6 +48,22 @@ namespace Evderen.PExplorer.CloudPluginBase
         private static IProjectGraph Graph 
         {
             get { return view.Graph; }
+        }
+
+        /// <summary>
+        /// The graph's registry; without a tag cloud view (server cloud alone, headless use) the
+        /// shared registry that every graph uses.
+        /// </summary>
+        private static AttributeTypesRegistry AttributeRegistry
+        {
+            get { return hasView ? GraphRegistry() : AttributeTypesRegistry.Instance; }
+        }
+
+        // Not inlined, so the view's types load only when a view is set.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static AttributeTypesRegistry GraphRegistry()
+        {
+            return Graph.AttributeRegistry;
         }
 
         #region -- Cached properties --
@@ -55,7 +74,7 @@ namespace Evderen.PExplorer.CloudPluginBase
             {
                 if (htmlAttributeType == null)
                 {
-                    htmlAttributeType = Graph.AttributeRegistry.ForName("html");
+                    htmlAttributeType = AttributeRegistry.ForName("html");
                 }
                 return htmlAttributeType;
             }
@@ -66,7 +85,7 @@ namespace Evderen.PExplorer.CloudPluginBase
             {
                 if (plainTextAttributeType == null)
                 {
-                    plainTextAttributeType = Graph.AttributeRegistry.ForName("PlainText");
+                    plainTextAttributeType = AttributeRegistry.ForName("PlainText");
                 }
                 return plainTextAttributeType;
             }
@@ -78,7 +97,7 @@ namespace Evderen.PExplorer.CloudPluginBase
             {
                 if (dateUpdatedAttributeType == null)
                 {
-                    dateUpdatedAttributeType = Graph.AttributeRegistry.ForName("DateUpdated");
+                    dateUpdatedAttributeType = AttributeRegistry.ForName("DateUpdated");
                 }
                 return dateUpdatedAttributeType;
             }
@@ -89,7 +108,7 @@ namespace Evderen.PExplorer.CloudPluginBase
             {
                 if (descriptionAttributeType == null)
                 {
-                    descriptionAttributeType = Graph.AttributeRegistry.ForName("Description");
+                    descriptionAttributeType = AttributeRegistry.ForName("Description");
                 }
                 return descriptionAttributeType;
             }
@@ -101,7 +120,7 @@ namespace Evderen.PExplorer.CloudPluginBase
             {
                 if (deliciousTagCountAttributeType == null)
                 {
-                    deliciousTagCountAttributeType = Graph.AttributeRegistry.ForName("Count");
+                    deliciousTagCountAttributeType = AttributeRegistry.ForName("Count");
                 }
                 return deliciousTagCountAttributeType;
             }

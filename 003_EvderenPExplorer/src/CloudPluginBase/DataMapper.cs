@@ -146,9 +146,14 @@ namespace Evderen.PExplorer.CloudPluginBase
         }
         void bgw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A failed mapping is logged and reported as no result (e.Result would rethrow the error).
+            if (e.Error != null)
+            {
+                Logging.Error(e.Error, "Mapping the tags failed");
+            }
             if (null != cd)
             {
-                cd(e.Result as ProcessingResult);
+                cd(e.Error == null ? e.Result as ProcessingResult : null);
             }
         }
 

@@ -137,9 +137,14 @@ namespace Evderen.PExplorer.CloudPluginBase
         }
         void bgw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A failed mapping is logged and reported as no result (e.Result would rethrow the error).
+            if (e.Error != null)
+            {
+                Evderen.PExplorer.Core.Util.Logging.Error(e.Error, "Mapping the servers failed");
+            }
             if (null != ce)
             {
-                ce(e.Result as ProcessingResult);
+                ce(e.Error == null ? e.Result as ProcessingResult : null);
             }
         }
         #endregion

@@ -51,6 +51,10 @@ namespace Evderen.PExplorer.ServerCloudPlugin
             {
                 callback.RunSearch(query, true);
             }
+            else
+            {
+                MessageBox.Show("This server is already in query. If You want search only on this server, just click him or click \"=\" on PopUp Menu", "Query will not change", MessageBoxButton.OK, MessageBoxImage.Information);
+            }
         }
     }
 }

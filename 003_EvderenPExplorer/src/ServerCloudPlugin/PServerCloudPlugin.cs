@@ -16,7 +16,6 @@ using Evderen.PExplorer.CloudPluginBase;
 using Evderen.PExplorer.TagCloudPlugin.CloudPluginBase.Utils;
 
 using SCS = Evderen.PExplorer.ServerCloudPlugin.ServerCloudSettings;
-using SCSD = Evderen.PExplorer.ServerCloudPlugin.ServerCloudSettings.SerializedData;
 
 using TCS = Evderen.PExplorer.TagCloudPlugin.Properties.SCSettings;
 using ComParams = Evderen.PExplorer.FrontendPlugin.CommonViews;
@@ -384,7 +383,7 @@ namespace Evderen.PExplorer.ServerCloudPlugin
 
         protected virtual void DataMapper_MapAsyncCompleted(ProcessingResult res)
         {
-            if (res.words != null)
+            if (res != null && res.words != null)
             {
                 // store (probably) new tags sorted for plugin properties
                 if (!((Object)res.art).Equals(this.Artifact))

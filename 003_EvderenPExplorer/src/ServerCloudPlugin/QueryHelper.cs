@@ -58,7 +58,7 @@ namespace Evderen.PExplorer.ServerCloudPlugin
                     logUsed = true;
                     break;
                 }
-                if (queryTokens[i].StartsWith("-" + word))
+                if (queryTokens[i] == "-" + word)
                 {
                     logUsed = true;
                     queryTokens[i] = "";
@@ -85,7 +85,7 @@ namespace Evderen.PExplorer.ServerCloudPlugin
             {
                 if (IsSite(queryTokens[i]))
                     continue;
-                if (queryTokens[i].StartsWith("-" + word))
+                if (queryTokens[i] == "-" + word)
                 {
                     logUsed = true;
                     break;
@@ -174,7 +174,6 @@ namespace Evderen.PExplorer.ServerCloudPlugin
                 if (queryTokens[i].StartsWith("site:"))
                 {
                     logUsed = true;
-                    MessageBox.Show("This server is already in query. If You want search only on this server, just click him or click \"=\" on PopUp Menu", "Query will not change", MessageBoxButton.OK, MessageBoxImage.Information);
                     break;
                 }
                 if (queryTokens[i].StartsWith("-site:"))
