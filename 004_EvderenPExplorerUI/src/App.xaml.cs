@@ -60,6 +60,7 @@ namespace Evderen.PExplorer.UI
 
 		private static void LogException(Exception ex)
 		{
+			Directory.CreateDirectory(FileUtility.GetLogsPath());
 			var crashDbFile = Path.Combine(FileUtility.GetLogsPath(), "crash-log.txt");
 			File.AppendAllText(crashDbFile, CreateLogText(ex));
 		}

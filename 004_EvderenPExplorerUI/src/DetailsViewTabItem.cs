@@ -549,7 +549,7 @@ namespace Evderen.PExplorer.UI
             normal.SetBinding(Image.SourceProperty, selectedBinding);
             btn.NormalState = normal;
 
-            btn.HighlightedState = new Image { Source = ImageStorage.GetImageSourcePath("/Images\\tab-close-icon-mouse-over.png"), Stretch = Stretch.None };
+            btn.HighlightedState = new Image { Source = ImageStorage.GetImageSourcePath("/Images/tab-close-icon-mouse-over.png"), Stretch = Stretch.None };
             btn.Click += new RoutedEventHandler(btnClose_Click);
 
             return btn;
@@ -722,8 +722,8 @@ namespace Evderen.PExplorer.UI
     /// </summary>
     public class SelectedToImageSourceConverter : IValueConverter
     {
-        static ImageSource selectedSrc = ImageStorage.GetImageSourcePath("/Images\\tab-close-icon-selected-tab.png");
-        static ImageSource notSelectedSrc = ImageStorage.GetImageSourcePath("/Images\\tab-close-icon-background-tab.png");
+        static ImageSource selectedSrc = ImageStorage.GetImageSourcePath("/Images/tab-close-icon-selected-tab.png");
+        static ImageSource notSelectedSrc = ImageStorage.GetImageSourcePath("/Images/tab-close-icon-background-tab.png");
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -106,10 +106,11 @@ namespace Evderen.PExplorer.UI
 		public MainApplicationFrontendCallback(IMainWindow mainWindow)
 		{
 			// The background loader starts inside the constructor, so the window must already
-			// exist; InitGUIWrapper later posts to its Dispatcher.
+			// exist; InitGUIWrapper later posts to its Dispatcher. The tab control comes first,
+			// because the loader's SettingsManager copies it.
 			this.mainWindow = mainWindow;
-			InitNonGUIWrapper();
 			tabDetails = new TabControl();
+			InitNonGUIWrapper();
 		}
 
 		/// <summary>
@@ -440,9 +441,9 @@ namespace Evderen.PExplorer.UI
 		private void RefreshBookmarks()
 		{
 			InitDelegate d = RefreshBookmarksReal;
-			// Delegate BeginInvoke runs RefreshBookmarksReal on a thread-pool thread, so a slow
-			// bookmark backend does not block the caller.
-			d.BeginInvoke(null, null);
+			// Runs RefreshBookmarksReal on a thread-pool thread, so a slow bookmark backend does
+			// not block the caller.
+			System.Threading.Tasks.Task.Run(new Action(d));
 		}
 		/// <summary>
 		/// Unlike LoadBookmarks, this walks every bookmarking plugin, not only the active ones.
@@ -1085,7 +1086,7 @@ namespace Evderen.PExplorer.UI
 					// Reads the tab-scoped address bar setting; with no tab selected or an
 					// unreadable value the result is web search.
 					SearchType st = (SearchType)GetProperty("Address bar search type", PropertyScope.Tab).GetValue();
-					if (st == SearchType.Desktop)
+					if (st == SearchType.DESKTOP)
 					{
 						return "Desktop search";
 					}
@@ -1369,7 +1370,7 @@ namespace Evderen.PExplorer.UI
 				}
 				Logging.Info("Opening page in default browser: " + art.Uri);
 				// Process.Start on a URI or path opens it with the shell's default handler.
-				System.Diagnostics.Process.Start(art.Uri);
+				System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(art.Uri) { UseShellExecute = true });
 			}
 			catch (Exception exception)
 			{
@@ -1381,8 +1382,6 @@ namespace Evderen.PExplorer.UI
 		{
 			get
 			{
-				//if mainwindow is not constructed before settings, tabdetails
-				//wont be initialized.
 				if (settingsManager == null)
 				{
 					// Roots and the tab control are copied once, when the manager is first
@@ -1404,7 +1403,7 @@ namespace Evderen.PExplorer.UI
 			// Runs on a thread-pool thread, so settings loading and the bookmark load it triggers
 			// happen off the UI thread.
 			InitDelegate loader = new InitDelegate(SettingsManager.LoadSettings);
-			loader.BeginInvoke(null, null);
+			System.Threading.Tasks.Task.Run(new Action(loader));
 		}
 
 		#endregion
@@ -1431,5 +1430,27 @@ namespace Evderen.PExplorer.UI
 			}
 		}
 		#endregion
+
+        public void SaveSetting(FrontendPlugin.FrontendInterfaces.FrontendPlugin me, string name, string value)
+        {
+            settings[name] = value;
+        }
+
+        /// <summary>
+        /// Runs on the navigator's dispatcher: the navigator and every tab get the notification.
+        /// </summary>
+        private void ArtifactUpdatedReal(object sender, ElementUpdateArgs param)
+        {
+            navigatorView.Update(param.Element as Artifact, param);
+            foreach (DetailsViewTabItem dvti in tabDetails.Items)
+            {
+                dvti.ArtifactUpdated(sender, param);
+            }
+        }
+
+        public void Dispose()
+        {
+            ((IDisposable)this).Dispose();
+        }
 	}
 }

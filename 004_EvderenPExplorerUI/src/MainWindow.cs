@@ -528,6 +528,7 @@ namespace Evderen.PExplorer.UI
         /// </summary>
         private bool HaveDownloadedUpdate()
         {
+            if (!Directory.Exists(Updater.AppDataPath)) return false;
             string[] downloaded = Directory.GetFiles(Updater.AppDataPath);
             if (downloaded.Length == 0) return false;
 

@@ -21,8 +21,6 @@ using Evderen.PExplorer.Core.BackendInterfaces;
 using Evderen.PExplorer.Core.Graph;
 using Evderen.PExplorer.Core.Plugins;
 using Evderen.PExplorer.Core.Util;
-using Evderen.PExplorer.UI.Controls;
-using Evderen.PExplorer.UI.Controls.Navigation;
 using Evderen.PExplorer.UI.Properties;
 using Evderen.PExplorer.UI.Util;
 using MessageBox = System.Windows.MessageBox;
@@ -591,13 +589,14 @@ namespace Evderen.PExplorer.UI.Dialogs
         /// Opens the folder dialog modally with the combo's current folder preselected. On OK it
         /// creates a folder artifact of the given type under the chosen parent. The returned
         /// PFolder holds only the name, the combined path and depth + 1, enough for GetItem to find
-        /// the reloaded entry by path. Cancelling returns null.
+        /// the reloaded entry by path. Cancelling, or closing the dialog with its close button,
+        /// returns null.
         /// </summary>
         private PFolder CreateDirectory(ArtifactCreator creator, ComboBox combo, string typeName)
         {
             var nameChoose = new CreateDirectoryDialog(CopyFolders(combo)) { SelectedFolder = combo.SelectedItem as PFolder };
             nameChoose.ShowDialog();
-            if (nameChoose.DialogResult.Value)
+            if (nameChoose.DialogResult == true)
             {
                 Artifact parent = nameChoose.SelectedFolder.FolderArtifact;
                 creator.Create(nameChoose.FolderName, ArtifactType.ForName(typeName), null, parent, null, null);

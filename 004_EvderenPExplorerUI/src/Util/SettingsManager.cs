@@ -310,9 +310,9 @@ namespace Evderen.PExplorer.UI.Util
             // current work.
             mainApp.MainWindow.Dispatcher.BeginInvoke(DispatcherPriority.Normal, id);
 
-            // SettingsLoaded is raised through the delegate's BeginInvoke, so handlers run on a
-            // thread pool thread and may start before DisplayLoadedArtifacts runs.
-            ak.BeginInvoke(null, null);
+            // SettingsLoaded is raised on a thread pool thread, so handlers may start before
+            // DisplayLoadedArtifacts runs.
+            System.Threading.Tasks.Task.Run(new Action(ak));
         }
 
         private void DisplayLoadedArtifacts()
