@@ -265,7 +265,7 @@ namespace Evderen.PExplorer.InternetSearchPlugin {
                         item[htmlAttribute] = htmlattribute;
                     } else {
 
-                        string html = HTMLParser.HTMLParser.FromByteArray(content, httpWebResponse.ContentEncoding);
+                        string html = HTMLParser.HTMLParser.FromByteArray(content, httpWebResponse.CharacterSet);
                         htmlattribute = new AttributeValue(htmlAttribute, html);
                         item[htmlAttribute] = htmlattribute;
                         if (!item.Uri.EndsWith(".txt")) {
@@ -324,11 +324,11 @@ namespace Evderen.PExplorer.InternetSearchPlugin {
 
         private static string SaveFileToTemp(string fileName, byte[] bytes) {
             string tempDir = Path.GetTempPath();
-            string loginDir = tempDir + "P-Navigator" + DateTime.Now.ToShortDateString();
+            string loginDir = Path.Combine(tempDir, "P-Navigator" + DateTime.Now.ToString("yyyy-MM-dd"));
             if (!Directory.Exists(loginDir)) {
                 Directory.CreateDirectory(loginDir);
             }
-            tempDir = loginDir + "\\";
+            tempDir = loginDir + Path.DirectorySeparatorChar;
             File.WriteAllBytes(tempDir + fileName, bytes);
             return tempDir + fileName;
         }
@@ -548,7 +548,8 @@ namespace Evderen.PExplorer.InternetSearchPlugin {
                     }
                 }
                 int total;
-                GetSearchResult(item, item.Name, 0, out total, null);
+                string[] sites;
+                GetSearchResult(item, GetSearchQuery(item, out sites), 0, out total, sites);
                 item[searchResultCountAttribute] = new AttributeValue(searchResultCountAttribute, total);
                 return total;
             }
@@ -586,8 +587,8 @@ namespace Evderen.PExplorer.InternetSearchPlugin {
             
             int start = page * 100 + 1;
 
-            ResultSet set = siteExplorerQuery ? YahooSearchService.SiteExplorerSearch(query, start) : 
-                siteExplorerInLink ? YahooSearchService.SiteExplorerInLinkSearch(query, start, omit: YahooSearchService.YahooOmitInlinks.Subdomain) :
+            ResultSet set = siteExplorerQuery ? YahooSearchService.SiteExplorerSearch(query, start, false) : 
+                siteExplorerInLink ? YahooSearchService.SiteExplorerInLinkSearch(query, start, false, YahooSearchService.YahooOmitInlinks.Subdomain) :
                 YahooSearchService.WebSearch(query, "", start, "", false, false, "", sites);
 
             Logging.Info(String.Format("Websearch[{1}] results: {0}: {2}", query, page, set.totalResultsReturned));

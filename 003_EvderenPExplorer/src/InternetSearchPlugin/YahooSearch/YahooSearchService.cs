@@ -39,9 +39,10 @@ namespace Evderen.PExplorer.InternetSearchPlugin.YahooSearch {
     internal class YahooSearchService {
         #region ATTRIBUTES AND METHODS RELATED TO YAHOO's API
 
-        private const string yahooSearchApiUrl = "http://search.yahooapis.com/WebSearchService/V1/webSearch";
-        private const string yahooSiteExplorerApiUrl = "http://search.yahooapis.com/SiteExplorerService/V1/pageData";
-        private const string yahooSiteExplorerInLinkApiUrl = "http://search.yahooapis.com/SiteExplorerService/V1/inlinkData";
+        // Paths under the service's base address, which InternetSearchSettings.SearchServiceUrl names.
+        private const string yahooSearchApiUrl = "WebSearchService/V1/webSearch";
+        private const string yahooSiteExplorerApiUrl = "SiteExplorerService/V1/pageData";
+        private const string yahooSiteExplorerInLinkApiUrl = "SiteExplorerService/V1/inlinkData";
         private const string AppId = "YOUR_YAHOO_APP_ID";
 
         public const int PageSize = 100;
@@ -77,7 +78,7 @@ namespace Evderen.PExplorer.InternetSearchPlugin.YahooSearch {
 
             string sites = ArrayToGetParams(site);
             // Create request url
-            System.Text.StringBuilder url = new System.Text.StringBuilder(apiUrl);
+            System.Text.StringBuilder url = new System.Text.StringBuilder(Properties.InternetSearchSettings.Default.SearchServiceUrl + apiUrl);
             url.Append("?");
             url.Append(string.Format("appid={0}&query={1}", AppId, System.Web.HttpUtility.UrlEncode(query, System.Text.Encoding.UTF8)));
 
