@@ -10,6 +10,7 @@ using Evderen.PExplorer.Core.Util;
 using Evderen.PExplorer.FrontendPlugin;
 using Evderen.PExplorer.IEFavoritesPlugin.FavoritesAPI;
 using Evderen.PExplorer.IEFavoritesPlugin.Commands;
+using Evderen.PExplorer.IEFavoritesPlugin.Properties;
 
 namespace Evderen.PExplorer.IEFavoritesPlugin
 {
@@ -30,10 +31,18 @@ namespace Evderen.PExplorer.IEFavoritesPlugin
 
             fileNameAttribute = AttributeTypesRegistry.Instance.GetOrCreate("IEBookmarkFilename", "string");
 
-            IEFavoritesRoot = new Artifact(ArtifactTypeIEFavoritesRoot.Name, "Internet Explorer Favorites", Environment.GetFolderPath(Environment.SpecialFolder.Favorites));
+            IEFavoritesRoot = new Artifact(ArtifactTypeIEFavoritesRoot.Name, "Internet Explorer Favorites", IEFavoritesSettings.Default.FavoritesFolder);
 
             pluginName = "EVDEREN Internet Explorer Favorites Plugin";
 
+            // The icon is a WPF image made of a System.Drawing bitmap, both of them Windows only; in a
+            // method of its own, so that elsewhere (the tests on Linux) the plugin loads without it.
+            if (OperatingSystem.IsWindows())
+                RegisterIcon();
+        }
+
+        private static void RegisterIcon()
+        {
             ImageStorage.AddSource(IEFavoritesRoot.Type.Name, ImageStorage.GetImageSourceFormat(FrontendPlugin.Resources.iexplore, ImageFormat.Png));
         }
 
@@ -169,7 +178,7 @@ namespace Evderen.PExplorer.IEFavoritesPlugin
             {
                 return null;
             }
-            return item[attributeType];
+            return item[attributeType].Value;
         }
 
         public void SetAttributeValue(Element item, AttributeType attributeType, object value)

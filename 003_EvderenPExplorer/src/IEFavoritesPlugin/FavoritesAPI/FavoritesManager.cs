@@ -32,7 +32,7 @@ namespace Evderen.PExplorer.IEFavoritesPlugin.FavoritesAPI
                 fileName = fileName.Replace(c, '-');
             }
 
-            fileName = folder.Path + "\\" + fileName;
+            fileName = Path.Combine(folder.Path, fileName);
 
             if (File.Exists(fileName)) //Delete the file if it is currently existing.
             {
@@ -75,7 +75,7 @@ namespace Evderen.PExplorer.IEFavoritesPlugin.FavoritesAPI
 
         static internal void CreateDirectory(string directoryName, Artifact parentFolder)
         {
-            Directory.CreateDirectory(parentFolder.Uri + "\\" + directoryName);
+            Directory.CreateDirectory(Path.Combine(parentFolder.Uri, directoryName));
         }
 
         internal static void Delete(Artifact bookmarkArtifact)
@@ -97,7 +97,7 @@ namespace Evderen.PExplorer.IEFavoritesPlugin.FavoritesAPI
 
         internal static bool FolderExist(Artifact parent, string folderName)
         {
-            return Directory.Exists(parent.Uri + "\\" + folderName);
+            return Directory.Exists(Path.Combine(parent.Uri, folderName));
         }
 
         private static Folder[] DirectoriesToFolders(string[] directories)
