@@ -36,6 +36,13 @@ namespace Evderen.PExplorer.DesktopSearchPlugin {
         private const string sysinfoVersion = "Windows Desktop Search Version";
 
         static DesktopSearchPlugin() {
+            // The icons are WPF images made of System.Drawing bitmaps, both of them Windows only; in a
+            // method of their own, so that elsewhere (the tests on Linux) the plugin loads without them.
+            if (OperatingSystem.IsWindows())
+                RegisterIcons();
+        }
+
+        private static void RegisterIcons() {
             ImageStorage.AddSource("EVDEREN::P-Navigator::Desktop::Search", ImageStorage.GetImageSourceFormat(DesktopSearchResources.search_folder_icon_desktop, ImageFormat.Png));
             ImageStorage.AddSource("EVDEREN::P-Navigator::Desktop::Search::SameAuthor", ImageStorage.GetImageSourceFormat(DesktopSearchResources.search_icons_same_author_desktop, ImageFormat.Png));
             ImageStorage.AddSource("EVDEREN::P-Navigator::Desktop::Search::SameFolder", ImageStorage.GetImageSourceFormat(DesktopSearchResources.search_icons_same_folder_desktop, ImageFormat.Png));

@@ -285,13 +285,13 @@ namespace Evderen.PExplorer.DesktopSearchPlugin.WDSWrapper
         }
 
         /// <summary>
-        /// Reads DateUpdated only when the author attribute has a value and formats it with
-        /// ToShortDateString, so the query follows the current culture's short date format.
-        /// Otherwise it returns an empty string, which CreateSameDate still turns into an artifact.
+        /// Reads DateUpdated when the item has one and formats it with ToShortDateString, so the
+        /// query follows the current culture's short date format. Otherwise it returns an empty
+        /// string, which CreateSameDate still turns into an artifact.
         /// </summary>
         private static string GetDate(Artifact item)
         {
-            if(item[AuthorAttributeType].Value != null)
+            if(item[DateUpdatedAttributeType].Value != null)
             {
                 var d = (DateTime) item[DateUpdatedAttributeType].Value;
                 var s = d.ToShortDateString();

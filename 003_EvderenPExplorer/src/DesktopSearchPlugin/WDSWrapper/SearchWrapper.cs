@@ -123,9 +123,9 @@ namespace Evderen.PExplorer.DesktopSearchPlugin.WDSWrapper
 
         /// <summary>
         /// Index rows whose 1-based position is below ServerSideCount were used by earlier pages
-        /// and are stepped over. Later rows are converted and counted in ServerSideCount until more
-        /// than PageSize items have been accepted. Errors are logged and thrown again as
-        /// BackendException, and the connection is always closed.
+        /// and are stepped over. Later rows are converted, and ServerSideCount follows the position
+        /// of the last one, until more than PageSize items have been accepted. Errors are logged and
+        /// thrown again as BackendException, and the connection is always closed.
         /// </summary>
         internal List<SearchItem> PerformSearchPagedSql(String sqlQuery, int page, bool countNeeded, FetchedCountInfo fetchedCountInfo, out int resultCount)
         {
@@ -184,9 +184,10 @@ namespace Evderen.PExplorer.DesktopSearchPlugin.WDSWrapper
                     }
                     else
                     {
-                        // Counted before conversion, so rows that are rejected still count as used
-                        // and are not read again on later pages.
-                        fetchedCountInfo.ServerSideCount++;
+                        // Set to this row's position before conversion, so rows that are rejected
+                        // still count as used. The next page starts again at the last row used here,
+                        // the one past the PageSize items the graph keeps of this page.
+                        fetchedCountInfo.ServerSideCount = actualCount;
 
                         SearchResultRow sr = SearchItemFactory.CreateSearchResultRow(rs);
                         if (sr != null)

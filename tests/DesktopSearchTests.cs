@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Evderen.PExplorer.Core.BackendInterfaces;
+using Evderen.PExplorer.Core.Graph;
+using Evderen.PExplorer.Core.Impl;
+using Evderen.PExplorer.Core.Plugins;
+using Evderen.PExplorer.Core.Util;
+using Evderen.PExplorer.DesktopSearchPlugin;
+using Evderen.PExplorer.DesktopSearchPlugin.Properties;
+using Evderen.PExplorer.DesktopSearchPlugin.WDSWrapper;
+using Evderen.PExplorer.Types;
+using Microsoft.Search.Interop;
+using Xunit;
+
+namespace Evderen.PExplorer.Tests
+{
+    /// <summary>
+    /// What DesktopSearchPlugin gives the graph, made of the same internal parts in the same way. The
+    /// plugin class itself cannot load in this test host: it implements ISettingsProvider, and the
+    /// runtime resolves that interface's WPF return type (PresentationFramework) on loading it.
+    /// </summary>
+    public class DesktopSearchGraphPart : Plugin, ArtifactProviderNatural, ArtifactProviderNaturalPaged, ArtifactCreator,
+                                          ArtifactTypesProvider, IPropertyProvider
+    {
+        private readonly SearchWrapper wrapper = new SearchWrapper();
+
+        public string PluginName { get { return ArtifactViews.DesktopSearch; } }
+        public bool AppliesTo(Element item)
+        {
+            return item is Artifact && (ArtifactTypes.IsDesktopSearch(item.TypeName) || item.TypeName == ArtifactTypes.DesktopFile ||
+                                        item.TypeName == ArtifactTypes.DesktopFolder || item.TypeName == ArtifactTypes.DesktopOutbound);
+        }
+        public Command[] GetAvailableCommands(Element item) { return ProjectGraph.EmptyCommands; }
+        public int PageSize { get { return 100; } }
+
+        public Artifact[] GetConnected(Artifact item)
+        {
+            if (item.TypeName == ArtifactTypes.DesktopFile)
+            {
+                Artifact author = DesktopArtifactFactory.CreateSameAuthor(item);
+                Artifact links = new Artifact(ArtifactTypes.DesktopOutbound, "Outbound links", "outlink://" + item.Uri);
+                return new[] { links, author, DesktopArtifactFactory.CreateSameFolder(item), DesktopArtifactFactory.CreateSameDate(item) }
+                    .Where(a => a != null).ToArray();
+            }
+            if (item.TypeName == ArtifactTypes.DesktopOutbound)
+                return SearchItemFactory.CreateFromLinks(DesktopArtifactFactory.ReloadFile(item.Parent)).ConvertAll(DesktopArtifactFactory.ToArtifact).ToArray();
+            return null;
+        }
+
+        public Artifact[] GetConnected(Artifact item, int page)
+        {
+            if (!ArtifactTypes.IsDesktopSearch(item.TypeName))
+                return null;
+            string query = DesktopArtifactFactory.QueryFromUri(item.Uri);
+            bool firstTime = item[DesktopArtifactFactory.SearchResultCountAttributeType].Value == null;
+            FetchedCountInfo fetched = (FetchedCountInfo) item[DesktopArtifactFactory.FetchedCountAttributeType].Value ?? new FetchedCountInfo();
+            int count;
+            List<SearchItem> found = DesktopSearchSettings.Default.RestrictSameFolder && item.TypeName == ArtifactTypes.DesktopSameFolder
+                ? wrapper.PerformSearchPagedSql(wrapper.GetSqlQuerySameFolder(query, DesktopArtifactFactory.FolderFromUri(item.Uri)), page, firstTime, fetched, out count)
+                : wrapper.PerformSearchPaged(query, page, firstTime, fetched, out count);
+            if (firstTime)
+                item[DesktopArtifactFactory.SearchResultCountAttributeType] = new AttributeValue(DesktopArtifactFactory.SearchResultCountAttributeType, count);
+            item[DesktopArtifactFactory.FetchedCountAttributeType] = new AttributeValue(DesktopArtifactFactory.FetchedCountAttributeType, fetched);
+            return found.ConvertAll(DesktopArtifactFactory.ToArtifact).ToArray();
+        }
+
+        public int GetConnectedCount(Artifact item)
+        {
+            return (int) item[DesktopArtifactFactory.SearchResultCountAttributeType].Value;
+        }
+
+        public Artifact Create(string newName, ArtifactType type, string uri, Artifact after, RelationType conectionType, Dictionary<string, object> attributes)
+        {
+            return new Artifact(type.Name, newName, DesktopArtifactFactory.MakeSearchUri(newName));
+        }
+
+        public ArtifactType[] GetArtifactTypes() { return new[] { ArtifactType.ForName(ArtifactTypes.DesktopSearch) }; }
+
+        public Property[] GetProperties()
+        {
+            return new Property[] { new DesktopSearchEnabledProperty(this) { ValueTyped = !wrapper.IsDisabled } };
+        }
+
+        public bool PropertyValueChangeQueried(Property property, object newValue) { return false; }
+    }
+
+    /// <summary>
+    /// A desktop search over the Windows Search stand-in (stubs/WindowsSearch), which searches the files
+    /// of the folder written here.
+    /// </summary>
+    public class DesktopSearchTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "desktopsearch-" + Guid.NewGuid().ToString("N"));
+        private readonly ProjectGraph graph = new ProjectGraph("test");
+        private readonly Artifact searchesRoot = new Artifact("EVDEREN::P-Navigator::Searches", "Searches", "pex://Searches");
+        private readonly PropertyManager properties = new PropertyManager();
+
+        public DesktopSearchTests()
+        {
+            Write("docs/alpha report.html", "<html><body>quarterly numbers</body></html>");
+            Write("docs/notes.html", "<html><body>The annual REPORT is late.</body></html>");
+            Write("docs/other.html", "<html><body>nothing here</body></html>");
+            Write("docs/sub/report draft.md", "draft");
+            Environment.SetEnvironmentVariable(CSearchManagerClass.FolderVariable, folder);
+
+            DesktopSearchGraphPart plugin = new DesktopSearchGraphPart();
+            graph.AddPlugin(plugin);
+            properties.LoadProperties(new[] { plugin });
+            graph.AddNode(searchesRoot, null);
+            ((FetcherFacade) graph.MyCache).StartRetrieval();
+        }
+
+        public void Dispose()
+        {
+            graph.Dispose();
+            Directory.Delete(folder, true);
+        }
+
+        private string Write(string name, string text)
+        {
+            string path = Path.Combine(folder, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        /// <summary>MainApplicationFrontendCallback.RunDesktopSearch: checked, created under the searches root.</summary>
+        private Artifact RunDesktopSearch(string words)
+        {
+            Assert.True((bool) properties.GetProperty(PluginProperties.DesktopSearchEnabled).GetValue());
+            Artifact search = graph.Create(words, ArtifactType.ForName(ArtifactTypes.DesktopSearch), null, searchesRoot, null, null);
+            graph.AddNodeFromHead(search, searchesRoot);
+            return search;
+        }
+
+        private Artifact[] Children(Artifact item)
+        {
+            graph.Refresh(item, ElementUpdateKind.Connections, 0, true);
+            IArtifactEnumerable children = item.Children;
+            Artifact[] result = new Artifact[children.Count];
+            for (int i = 0; i < result.Length; i++)
+            {
+                // as the navigator: an item of a page not fetched yet comes as null, the page is fetched on the pool
+                result[i] = children.GetArtifact(i);
+                if (result[i] == null)
+                {
+                    graph.MyCache.Join();
+                    result[i] = children.GetArtifact(i);
+                }
+            }
+            return result;
+        }
+
+        private static string[] Sorted(IEnumerable<string> uris)
+        {
+            return uris.OrderBy(u => u, StringComparer.Ordinal).ToArray();
+        }
+
+        private string[] Paths(params string[] names)
+        {
+            return Sorted(names.Select(n => Path.Combine(folder, n)));
+        }
+
+        [Fact]
+        public void DesktopSearchListsTheFilesWhoseNameOrTextHoldTheWords()
+        {
+            Artifact[] files = Children(RunDesktopSearch("report"));
+            Assert.Equal(Paths("docs/alpha report.html", "docs/notes.html", "docs/sub/report draft.md"), Sorted(files.Select(f => f.Uri)));
+            Assert.All(files, f => Assert.Equal(ArtifactTypes.DesktopFile, f.Type.Name));
+            Assert.Contains(files, f => f.Name == "notes.html");
+
+            Assert.Equal(Paths("docs/notes.html"), Sorted(Children(RunDesktopSearch("annual report")).Select(f => f.Uri)));
+        }
+
+        [Fact]
+        public void SameFolderOfAFileListsItsNeighbours()
+        {
+            File.SetLastWriteTime(Path.Combine(folder, "docs", "notes.html"), new DateTime(2009, 7, 2, 10, 0, 0));
+            Artifact notes = Children(RunDesktopSearch("annual")).Single();
+            Artifact[] related = Children(notes);
+            Assert.Equal(new[] { "Outbound links", "Same folder: " + Path.Combine(folder, "docs"), "Same date: " + new DateTime(2009, 7, 2).ToShortDateString() },
+                         related.Select(a => a.Name).ToArray());
+
+            Assert.Equal(Paths("docs/alpha report.html", "docs/notes.html", "docs/other.html"), Sorted(Children(related[1]).Select(f => f.Uri)));
+        }
+
+        [Fact]
+        public void MoreThanAHundredMatchesPageWithoutLosingARow()
+        {
+            string[] written = Enumerable.Range(0, 250).Select(i => Write("many/file " + i.ToString("000") + ".md", "paged " + i)).ToArray();
+            Assert.Equal(Sorted(written), Sorted(Children(RunDesktopSearch("paged")).Select(f => f.Uri)));
+        }
+
+        /// <summary>A file reached by a link has no author; its "Same date" still carries its date.</summary>
+        [Fact]
+        public void LinkedFileKeepsItsDate()
+        {
+            string notes = Path.Combine(folder, "docs", "notes.html");
+            Write("docs/links.html", "<html><body>linkpage <a href=\"" + new Uri(notes).AbsoluteUri + "\">notes</a></body></html>");
+            File.SetLastWriteTime(notes, new DateTime(2008, 5, 1, 10, 0, 0));
+
+            Artifact links = Children(RunDesktopSearch("linkpage")).Single();
+            Artifact linked = Children(Children(links).First(a => a.Name == "Outbound links")).Single();
+            Assert.Equal(notes, linked.Uri);
+            Assert.Contains(Children(linked), a => a.Name == "Same date: " + new DateTime(2008, 5, 1).ToShortDateString());
+        }
+
+        [Fact]
+        public void WithoutTheFolderDesktopSearchIsDisabled()
+        {
+            Environment.SetEnvironmentVariable(CSearchManagerClass.FolderVariable, Path.Combine(folder, "missing"));
+            SearchWrapper wrapper = new SearchWrapper();
+            Assert.True(wrapper.IsDisabled);
+            Assert.Equal("Not found", wrapper.Version);
+        }
+    }
+}
