@@ -11,7 +11,6 @@ using Evderen.PExplorer.Collections;
 using Evderen.PExplorer.Core.Util;
 using Evderen.PExplorer.DeliciousPlugin.Controls;
 using Evderen.PExplorer.DeliciousPlugin.DeliciousAPI.ResultSets;
-using Evderen.PExplorer.DeliciousPlugin.FrontendInterfaces;
 using Evderen.PExplorer.DocumentManager;
 using Evderen.PExplorer.DeliciousPlugin.Commands;
 using Evderen.PExplorer.DeliciousPlugin.Exceptions;
@@ -21,11 +20,12 @@ using Evderen.PExplorer.FrontendPlugin.Properties;
 
 namespace Evderen.PExplorer.DeliciousPlugin
 {
-	public class DeliciousPlugin : Plugin, ArtifactProviderNaturalPaged,
+	// The jobs of the plugin; the program loads DeliciousPluginWithSettings, which adds the options
+	// page (see there why the two are apart).
+	public abstract class DeliciousPlugin : Plugin, ArtifactProviderNaturalPaged,
 		AttributeProvider,
 		ArtifactCreator,
 		ArtifactDeleter,
-		ISettingsProvider,
 		CachingPolicy
 	{
 		public static readonly ArtifactType ArtifactTypeDeliciousRoot = ArtifactType.ForName("EVDEREN::P-Navigator::Delicious::Root");
@@ -76,7 +76,15 @@ namespace Evderen.PExplorer.DeliciousPlugin
 			serviceUnavailableAttribute = AttributeTypesRegistry.Instance.GetOrCreate("ServiceUnavailable", "bool", true, false);
 			attributes = new[] { countAttrubute, tagsAttribute, serviceUnavailableAttribute };
 
-			ImageStorage.AddSource(DeliciousRoot.Type.Name, ImageStorage.GetImageSourceFormat(Resources.delicious, System.Drawing.Imaging.ImageFormat.Png));
+			// The icon is a WPF image made of a System.Drawing bitmap, both of them Windows only; in a
+			// method of its own, so that elsewhere (the tests on Linux) the plugin loads without it.
+			if (OperatingSystem.IsWindows())
+				RegisterIcon();
+		}
+
+		private static void RegisterIcon()
+		{
+			ImageStorage.AddSource(DeliciousRoot.Type.Name, ImageStorage.GetImageSourceFormat(FrontendPlugin.Resources.delicious, System.Drawing.Imaging.ImageFormat.Png));
 		}
 
 		public static void ChangeCredential(string login, string password, bool test)
@@ -365,6 +373,11 @@ namespace Evderen.PExplorer.DeliciousPlugin
 		public AttributeType[] GetAttributes()
 		{
 			return attributes;
+		}
+
+		public List<AttributeValue> GetAttributes(Element item)
+		{
+			return new List<AttributeValue>();
 		}
 
 		public object GetAttributeValue(Element item, AttributeType attributeType)

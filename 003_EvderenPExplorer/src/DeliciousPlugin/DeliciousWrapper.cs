@@ -344,7 +344,18 @@ namespace Evderen.PExplorer.DeliciousPlugin
                 {   // no post exists
                     return new Post[0];
                 }
+                int loadedCount = _tagPosts.GetPostCollection(tag).Count;
                 LoadNextPosts(tag, oldestPost);
+                if (_tagPosts.GetPostCollection(tag).Count == loadedCount)
+                {   // posts/get brought no post not loaded yet, so no later call would either:
+                    // give what is loaded
+                    if (loadedCount <= countFrom)
+                    {
+                        return new Post[0];
+                    }
+                    toPos = loadedCount;
+                    break;
+                }
             }
 
 

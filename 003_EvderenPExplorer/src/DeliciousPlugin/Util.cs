@@ -57,14 +57,14 @@ namespace Evderen.PExplorer.DeliciousPlugin
              * 
              * T          All letters must be upper case. Literal "T", required in some cases.
              * 
-             * hh         Hour, zero-padded to two digits, in 12 hour notation
+             * HH         Hour, zero-padded to two digits, in 24 hour notation
              * mm         Minutes, zero-padded to two digits
              * ss         Seconds, zero-padded to two digits
              * 
              * Z          All letters must be upper case. Literal "Z", for time format UTC.
              */
-            const string format = "yyyy-MM-ddThh:mm:ssZ";
-            return dt.ToString(format);
+            const string format = "yyyy-MM-ddTHH:mm:ssZ";
+            return dt.ToUniversalTime().ToString(format, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

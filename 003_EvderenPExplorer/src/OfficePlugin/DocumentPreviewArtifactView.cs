@@ -4,7 +4,6 @@ using System.Windows;
 using Evderen.PExplorer.Core.Graph;
 using Evderen.PExplorer.FrontendPlugin.FrontendInterfaces;
 using Evderen.PExplorer.FrontendPlugin;
-using Evderen.PExplorer.FrontendPlugin.FrontendInterfaces.Attributes;
 namespace Evderen.PExplorer.OfficePlugin {
     class DocumentPreviewArtifactView : DocumentViewArtifactViewBase {
 

@@ -22,7 +22,7 @@ namespace Evderen.PExplorer.OfficePlugin
 
         void InitTempFolder() {
             // Common naming (for multiple instances)
-            _tempFolder = Path.GetTempPath() + "P-Navigator" + DateTime.Now.ToShortDateString() + "\\";
+            _tempFolder = Path.Combine(Path.GetTempPath(), "P-Navigator" + DateTime.Now.ToString("yyyy-MM-dd")) + Path.DirectorySeparatorChar;
 
             // Clear if it exists
             if (Directory.Exists(TempFolder)) {

@@ -71,7 +71,7 @@ namespace Evderen.PExplorer.OfficePlugin
             if (!string.IsNullOrEmpty(filename))
             {
                 string originFileName = GetOriginFileName(Artifact.Uri);
-                originFileName = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + originFileName;
+                originFileName = System.IO.Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal), originFileName);
                 try
                 {
                     if (System.IO.File.Exists(originFileName))
@@ -84,7 +84,7 @@ namespace Evderen.PExplorer.OfficePlugin
                 }
                 try
                 {
-                    System.Diagnostics.Process.Start(originFileName);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(originFileName) { UseShellExecute = true });
                 }
                 catch (System.ComponentModel.Win32Exception ex)
                 {

@@ -294,7 +294,10 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
         public override FrameworkElement ViewControl { get { return wfhBrowserHost; } }
         public override void Update(Artifact item, ElementUpdateArgs args)
         {
-            item.Equals(artifact);
+            // The shown page is loaded again only while the browser is neither loading nor showing it:
+            // UpdateArtifactHtml's own notice of the shown page comes back here.
+            if (item.Equals(artifact) && !loadingNow && item.Uri != webBrowser.LocationUrl)
+                DisplayPage(item);
         }
         protected override void ArtifactSelected(Artifact newSelected, Artifact oldSelected)
         {
@@ -364,7 +367,7 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
             // Doing something to avoid the 'flick' effect of non-updated IE
             OnStatusTextChanged("Loading page...");
             UpdateBrowserEntryDelegate d = DisplayPageReal;
-            d.BeginInvoke(item, null, null);
+            wfhBrowserHost.Dispatcher.BeginInvoke(d, item);
         }
 
         protected override void InitDisplay()

@@ -101,8 +101,12 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
 
         public static bool CheckOfficeMimeType(Artifact a)
         {
-            AttributeType MimeType = a.Graph.AttributeRegistry.ForName("MimeType");
-            string mime = (string)ExtractAttribute(a, MimeType);
+            string mime = null;
+            if (a.Graph.AttributeRegistry.ContainsName("MimeType"))
+            {
+                AttributeType MimeType = a.Graph.AttributeRegistry.ForName("MimeType");
+                mime = (string)ExtractAttribute(a, MimeType);
+            }
             // Quick exceptions for IE7 (:
             // "unknown" appears as well, possibly rename it to app native document as well?
             if (string.IsNullOrEmpty(mime) || mime == "unknown")

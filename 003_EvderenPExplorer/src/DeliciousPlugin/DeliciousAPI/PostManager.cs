@@ -4,6 +4,7 @@ using System.Web;
 using Evderen.PExplorer.Core.Util;
 using Evderen.PExplorer.Core.BackendInterfaces;
 using Evderen.PExplorer.DeliciousPlugin.DeliciousAPI.ResultSets;
+using Evderen.PExplorer.DeliciousPlugin.Exceptions;
 using System.Threading;
 
 namespace Evderen.PExplorer.DeliciousPlugin.DeliciousAPI
@@ -11,13 +12,14 @@ namespace Evderen.PExplorer.DeliciousPlugin.DeliciousAPI
     class PostManager
     {
 
-        private static readonly String QueryRecentPosts = "https://api.del.icio.us/v1/posts/recent?tag=%TAG%&count=100";
-        private static readonly String QueryAllPosts = "https://api.del.icio.us/v1/posts/all?tag=%TAG%";
-        private static readonly String QueryPost = "https://api.del.icio.us/v1/posts/add?url=%URL%&description=%DESC%&extended=%NOTES%&tags=%TAGS%";
-        private static readonly String QueryDelete = "https://api.del.icio.us/v1/posts/delete?url=%URL%";
-        private static readonly String QueryGetDate = "https://api.del.icio.us/v1/posts/get?tag=%TAG%&dt=%DATE%";
-        private static readonly String QueryPostExists = "https://api.del.icio.us/v1/posts/recent?tag=&count=1";
-        private static readonly String QueryUpdateTime = "https://api.del.icio.us/v1/posts/update";
+        // the service address is a setting (DeliciousSettings.ServiceAddress), read at each call
+        private static String QueryRecentPosts => DeliciousSettings.Default.ServiceAddress + "posts/recent?tag=%TAG%&count=100";
+        private static String QueryAllPosts => DeliciousSettings.Default.ServiceAddress + "posts/all?tag=%TAG%";
+        private static String QueryPost => DeliciousSettings.Default.ServiceAddress + "posts/add?url=%URL%&description=%DESC%&extended=%NOTES%&tags=%TAGS%";
+        private static String QueryDelete => DeliciousSettings.Default.ServiceAddress + "posts/delete?url=%URL%";
+        private static String QueryGetDate => DeliciousSettings.Default.ServiceAddress + "posts/get?tag=%TAG%&dt=%DATE%";
+        private static String QueryPostExists => DeliciousSettings.Default.ServiceAddress + "posts/recent?tag=&count=1";
+        private static String QueryUpdateTime => DeliciousSettings.Default.ServiceAddress + "posts/update";
 
 
         static readonly int getRecentPostTryNum = 3;
@@ -42,7 +44,7 @@ namespace Evderen.PExplorer.DeliciousPlugin.DeliciousAPI
                 try
                 {
                     return WebRequestManager.MakeRequest<T>(query);
-                }catch(UnauthorizedAccessException e)
+                }catch(AuthorizationException e)
                 {
                     Logging.Warning(e,String.Format("After {0} try:",tryNum));
                     ex = e;

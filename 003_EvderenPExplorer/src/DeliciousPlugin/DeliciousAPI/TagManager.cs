@@ -26,7 +26,7 @@ namespace Evderen.PExplorer.DeliciousPlugin.DeliciousAPI
 
         public static Tag[] GetTagsUnchecked()
         {
-            String query = "https://api.del.icio.us/v1/tags/get";
+            String query = DeliciousSettings.Default.ServiceAddress + "tags/get";
             ResultSetTag result = WebRequestManager.MakeRequest<ResultSetTag>(query);
             return result.tags;
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Evderen.PExplorer.FrontendPlugin.Plugins;
 using Evderen.PExplorer.FrontendPlugin.Properties;
 using Evderen.PExplorer.DeliciousPlugin.Exceptions;
 using Evderen.PExplorer.Core.Util;
