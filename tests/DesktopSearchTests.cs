@@ -5,11 +5,7 @@ using System.Linq;
 using Evderen.PExplorer.Core.BackendInterfaces;
 using Evderen.PExplorer.Core.Graph;
 using Evderen.PExplorer.Core.Impl;
-using Evderen.PExplorer.Core.Plugins;
 using Evderen.PExplorer.Core.Util;
-using Evderen.PExplorer.DesktopSearchPlugin;
-using Evderen.PExplorer.DesktopSearchPlugin.Properties;
-using Evderen.PExplorer.DesktopSearchPlugin.WDSWrapper;
 using Evderen.PExplorer.Types;
 using Microsoft.Search.Interop;
 using Xunit;
@@ -17,85 +13,19 @@ using Xunit;
 namespace Evderen.PExplorer.Tests
 {
     /// <summary>
-    /// What DesktopSearchPlugin gives the graph, made of the same internal parts in the same way. The
-    /// plugin class itself cannot load in this test host: it implements ISettingsProvider, and the
-    /// runtime resolves that interface's WPF return type (PresentationFramework) on loading it.
-    /// </summary>
-    public class DesktopSearchGraphPart : Plugin, ArtifactProviderNatural, ArtifactProviderNaturalPaged, ArtifactCreator,
-                                          ArtifactTypesProvider, IPropertyProvider
-    {
-        private readonly SearchWrapper wrapper = new SearchWrapper();
-
-        public string PluginName { get { return ArtifactViews.DesktopSearch; } }
-        public bool AppliesTo(Element item)
-        {
-            return item is Artifact && (ArtifactTypes.IsDesktopSearch(item.TypeName) || item.TypeName == ArtifactTypes.DesktopFile ||
-                                        item.TypeName == ArtifactTypes.DesktopFolder || item.TypeName == ArtifactTypes.DesktopOutbound);
-        }
-        public Command[] GetAvailableCommands(Element item) { return ProjectGraph.EmptyCommands; }
-        public int PageSize { get { return 100; } }
-
-        public Artifact[] GetConnected(Artifact item)
-        {
-            if (item.TypeName == ArtifactTypes.DesktopFile)
-            {
-                Artifact author = DesktopArtifactFactory.CreateSameAuthor(item);
-                Artifact links = new Artifact(ArtifactTypes.DesktopOutbound, "Outbound links", "outlink://" + item.Uri);
-                return new[] { links, author, DesktopArtifactFactory.CreateSameFolder(item), DesktopArtifactFactory.CreateSameDate(item) }
-                    .Where(a => a != null).ToArray();
-            }
-            if (item.TypeName == ArtifactTypes.DesktopOutbound)
-                return SearchItemFactory.CreateFromLinks(DesktopArtifactFactory.ReloadFile(item.Parent)).ConvertAll(DesktopArtifactFactory.ToArtifact).ToArray();
-            return null;
-        }
-
-        public Artifact[] GetConnected(Artifact item, int page)
-        {
-            if (!ArtifactTypes.IsDesktopSearch(item.TypeName))
-                return null;
-            string query = DesktopArtifactFactory.QueryFromUri(item.Uri);
-            bool firstTime = item[DesktopArtifactFactory.SearchResultCountAttributeType].Value == null;
-            FetchedCountInfo fetched = (FetchedCountInfo) item[DesktopArtifactFactory.FetchedCountAttributeType].Value ?? new FetchedCountInfo();
-            int count;
-            List<SearchItem> found = DesktopSearchSettings.Default.RestrictSameFolder && item.TypeName == ArtifactTypes.DesktopSameFolder
-                ? wrapper.PerformSearchPagedSql(wrapper.GetSqlQuerySameFolder(query, DesktopArtifactFactory.FolderFromUri(item.Uri)), page, firstTime, fetched, out count)
-                : wrapper.PerformSearchPaged(query, page, firstTime, fetched, out count);
-            if (firstTime)
-                item[DesktopArtifactFactory.SearchResultCountAttributeType] = new AttributeValue(DesktopArtifactFactory.SearchResultCountAttributeType, count);
-            item[DesktopArtifactFactory.FetchedCountAttributeType] = new AttributeValue(DesktopArtifactFactory.FetchedCountAttributeType, fetched);
-            return found.ConvertAll(DesktopArtifactFactory.ToArtifact).ToArray();
-        }
-
-        public int GetConnectedCount(Artifact item)
-        {
-            return (int) item[DesktopArtifactFactory.SearchResultCountAttributeType].Value;
-        }
-
-        public Artifact Create(string newName, ArtifactType type, string uri, Artifact after, RelationType conectionType, Dictionary<string, object> attributes)
-        {
-            return new Artifact(type.Name, newName, DesktopArtifactFactory.MakeSearchUri(newName));
-        }
-
-        public ArtifactType[] GetArtifactTypes() { return new[] { ArtifactType.ForName(ArtifactTypes.DesktopSearch) }; }
-
-        public Property[] GetProperties()
-        {
-            return new Property[] { new DesktopSearchEnabledProperty(this) { ValueTyped = !wrapper.IsDisabled } };
-        }
-
-        public bool PropertyValueChangeQueried(Property property, object newValue) { return false; }
-    }
-
-    /// <summary>
-    /// A desktop search over the Windows Search stand-in (stubs/WindowsSearch), which searches the files
-    /// of the folder written here.
+    /// A desktop search through DesktopSearchPlugin over the Windows Search stand-in (stubs/WindowsSearch),
+    /// which searches the files of the folder written here.
     /// </summary>
     public class DesktopSearchTests : IDisposable
     {
+        /// <summary>The plugin's jobs without its options page (WPF, which does not load here).</summary>
+        private class DesktopSearchJobs : DesktopSearchPlugin.DesktopSearchPlugin
+        {
+        }
+
         private readonly string folder = Path.Combine(Path.GetTempPath(), "desktopsearch-" + Guid.NewGuid().ToString("N"));
         private readonly ProjectGraph graph = new ProjectGraph("test");
         private readonly Artifact searchesRoot = new Artifact("EVDEREN::P-Navigator::Searches", "Searches", "pex://Searches");
-        private readonly PropertyManager properties = new PropertyManager();
 
         public DesktopSearchTests()
         {
@@ -105,9 +35,7 @@ namespace Evderen.PExplorer.Tests
             Write("docs/sub/report draft.md", "draft");
             Environment.SetEnvironmentVariable(CSearchManagerClass.FolderVariable, folder);
 
-            DesktopSearchGraphPart plugin = new DesktopSearchGraphPart();
-            graph.AddPlugin(plugin);
-            properties.LoadProperties(new[] { plugin });
+            graph.AddPlugin(new DesktopSearchJobs());
             graph.AddNode(searchesRoot, null);
             ((FetcherFacade) graph.MyCache).StartRetrieval();
         }
@@ -126,10 +54,9 @@ namespace Evderen.PExplorer.Tests
             return path;
         }
 
-        /// <summary>MainApplicationFrontendCallback.RunDesktopSearch: checked, created under the searches root.</summary>
+        /// <summary>MainApplicationFrontendCallback.RunDesktopSearch: created under the searches root.</summary>
         private Artifact RunDesktopSearch(string words)
         {
-            Assert.True((bool) properties.GetProperty(PluginProperties.DesktopSearchEnabled).GetValue());
             Artifact search = graph.Create(words, ArtifactType.ForName(ArtifactTypes.DesktopSearch), null, searchesRoot, null, null);
             graph.AddNodeFromHead(search, searchesRoot);
             return search;
@@ -207,13 +134,16 @@ namespace Evderen.PExplorer.Tests
             Assert.Contains(Children(linked), a => a.Name == "Same date: " + new DateTime(2008, 5, 1).ToShortDateString());
         }
 
+        /// <summary>MainApplicationFrontendCallback checks this property before it runs a desktop search.</summary>
         [Fact]
         public void WithoutTheFolderDesktopSearchIsDisabled()
         {
             Environment.SetEnvironmentVariable(CSearchManagerClass.FolderVariable, Path.Combine(folder, "missing"));
-            SearchWrapper wrapper = new SearchWrapper();
-            Assert.True(wrapper.IsDisabled);
-            Assert.Equal("Not found", wrapper.Version);
+            DesktopSearchJobs plugin = new DesktopSearchJobs();
+            PropertyManager properties = new PropertyManager();
+            properties.LoadProperties(new[] { plugin });
+            Assert.False((bool) properties.GetProperty(PluginProperties.DesktopSearchEnabled).GetValue());
+            Assert.Equal("Not found", ((ISystemInfoProvider) plugin).GetProperty("Windows Desktop Search Version"));
         }
     }
 }

@@ -21,7 +21,9 @@ using Evderen.PExplorer.Types;
 using Evderen.PExplorer.DesktopSearchPlugin.Controls;
 
 namespace Evderen.PExplorer.DesktopSearchPlugin {
-    public class DesktopSearchPlugin :
+    // The jobs of the plugin; the program loads DesktopSearchPluginWithSettings, which adds the options
+    // page (see there why the two are apart).
+    public abstract class DesktopSearchPlugin :
 			Plugin,
             ArtifactProviderNatural,
             ArtifactProviderNaturalPaged,
@@ -29,7 +31,6 @@ namespace Evderen.PExplorer.DesktopSearchPlugin {
 			ArtifactTypesProvider,
 			AttributeProvider,
 			ArtifactDeleter,
-            ISettingsProvider,
             ISystemInfoProvider,
             IPropertyProvider
     {
@@ -292,7 +293,7 @@ namespace Evderen.PExplorer.DesktopSearchPlugin {
         {
         }
 
-        System.Windows.Controls.Control ISettingsProvider.SettingsControl
+        public System.Windows.Controls.Control SettingsControl
         {
             get
             {
