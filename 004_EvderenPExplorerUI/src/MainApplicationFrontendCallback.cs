@@ -1233,6 +1233,7 @@ namespace Evderen.PExplorer.UI
 				{
 					parsedSearch.SearchType = args.ArtifactType;
 				}
+				parsedSearch.SelectNew = !args.DontFocus;
 				RunSearch(parsedSearch);
 			}
 		}

@@ -427,7 +427,9 @@ namespace Evderen.PExplorer.UI
                 {
                     if (e.KeyCode == Keys.S)
                     {
-                        trayIcon.NewSearch(null, null);
+                        // Queued to run after the hook returns: Windows drops a hook that does not
+                        // return quickly, and the clipboard is not read inside a hook call.
+                        Dispatcher.BeginInvoke(new Action(() => trayIcon.NewSearch(null, null)));
                         e.Handled = true;
                         // Blocks Save As for this key press, so the Ctrl+S that started the search
                         // does not also reach the Save As command.
@@ -435,7 +437,7 @@ namespace Evderen.PExplorer.UI
                     }
                     else if (e.KeyCode == Keys.B)
                     {
-                        trayIcon.BackgroundSearch(null, null);
+                        Dispatcher.BeginInvoke(new Action(() => trayIcon.BackgroundSearch(null, null)));
                         e.Handled = true;
                     }
 

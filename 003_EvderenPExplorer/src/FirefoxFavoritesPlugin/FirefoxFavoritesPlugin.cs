@@ -48,7 +48,8 @@ namespace Evderen.PExplorer.FirefoxFavoritesPlugin
 
         public Command[] GetAvailableCommands(Element item)
         {
-            if (item.TypeName == ArtifactTypeFirefoxFolder.Name || item.TypeName == ArtifactTypeWebPage.Name)
+            // DeleteCommand is enabled for every page; it is offered only for the folders and pages of this plugin
+            if (AppliesTo(item) && (item.TypeName == ArtifactTypeFirefoxFolder.Name || item.TypeName == ArtifactTypeWebPage.Name))
                 return new Command[] { new DeleteCommand(this) };
             return new Command[0];
         }

@@ -149,7 +149,8 @@ namespace Evderen.PExplorer.OfficePlugin
             foreach (var word in searchWords)
             {
                 pos = 0;
-                while (1 == 1)
+                // Find started at the end of the text searches all of it again; an empty word never moves pos
+                while (word.Length > 0 && pos < _rtb.TextLength)
                 {
                     pos = _rtb.Find(word, pos, forms.RichTextBoxFinds.NoHighlight);
                     if (pos < 0) break;

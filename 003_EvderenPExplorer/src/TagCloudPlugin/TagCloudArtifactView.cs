@@ -527,7 +527,7 @@ namespace Evderen.PExplorer.TagCloudPlugin
                 { 
                     state = new HTMLPageControlState();
                 }
-                else if (ArtifactProcessor.IsGeneralCasePageHolder(a))
+                else if (ArtifactProcessor.IsGeneralCasePageHolder(a) || a.Type.Name == "EVDEREN::P-Navigator::Desktop::Folder")
                 { 
                     state = new PageHolderControlState(); 
                 }

@@ -19,7 +19,8 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
         public override bool IsEnabledFor(Core.Graph.Element item)
         {
             var a = item as Artifact;
-            if (a == null) return false;
+            // no view before the first web view is activated (ExecuteOn uses it)
+            if (a == null || MyView == null) return false;
             return a.Type.Name == "EVDEREN::P-Navigator::Page" && !CheckOfficeMimeType(a);
         }
 

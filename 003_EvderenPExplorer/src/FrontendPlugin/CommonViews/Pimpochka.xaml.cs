@@ -49,6 +49,9 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
       timerMoveCursor.Tick += new EventHandler(timerMoveCursor_Tick);
       
       InitializeComponent();
+      // no image is given to the two buttons: they show "-" and "+" in every state
+      foreach (ImagedButton b in new[] { btnDecrease, btnIncrease })
+        b.Resources["normal"] = b.Resources["highlighted"] = b.Resources["pressed"] = b.Content = b == btnDecrease ? "-" : "+";
     }
 
     public Artifact PimpArtifact
