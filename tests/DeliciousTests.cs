@@ -67,18 +67,9 @@ namespace Evderen.PExplorer.Tests
             this.fx = fx;
         }
 
-        /// <summary>As the UI does: My Bookmarks asks the plugin for its root, which becomes a graph root node.</summary>
         private ProjectGraph OpenGraph(out Artifact root)
         {
-            ProjectGraph g = new ProjectGraph("test");
-            g.AddPlugin(fx.Plugin);
-            ((FetcherFacade) g.MyCache).StartRetrieval();
-            Artifact myBookmarks = new Artifact(ArtifactTypes.MyBookmarks, "My Bookmarks", "pex://MyBookmarks");
-            myBookmarks.Graph = g;
-            g.AddNode(fx.Plugin.GetConnected(myBookmarks, 1).Single(), null);
-            root = g.Root.Children.Single();
-            g.Refresh(root, ElementUpdateKind.Children, 0, true);
-            return g;
+            return BookmarkGraph.Open(fx.Plugin, b => fx.Plugin.GetConnected(b, 1).Single(), 0, out root);
         }
 
         /// <summary>As the UI does for the artifact it shows: children not cached yet are fetched on the pool.</summary>

@@ -72,18 +72,9 @@ namespace Evderen.PExplorer.Tests
             File.WriteAllText(fx.BookmarksFile, FirefoxFavoritesFixture.Sample);
         }
 
-        /// <summary>As the UI does: My Bookmarks asks the plugin for its root, which becomes a graph root node.</summary>
         private ProjectGraph OpenGraph(out Artifact root)
         {
-            ProjectGraph g = new ProjectGraph("test");
-            g.AddPlugin(fx.Plugin);
-            ((FetcherFacade) g.MyCache).StartRetrieval();
-            Artifact myBookmarks = new Artifact(ArtifactTypes.MyBookmarks, "My Bookmarks", "pex://MyBookmarks");
-            myBookmarks.Graph = g;
-            g.AddNode(((ArtifactProviderNatural) fx.Plugin).GetConnected(myBookmarks).First(), null);
-            root = g.Root.Children.Single();
-            g.Refresh(root, ElementUpdateKind.Children, 1, true);
-            return g;
+            return BookmarkGraph.Open(fx.Plugin, b => ((ArtifactProviderNatural) fx.Plugin).GetConnected(b).First(), 1, out root);
         }
 
         private static string[] Names(Artifact a)

@@ -67,18 +67,9 @@ namespace Evderen.PExplorer.Tests
             this.fx = fx;
         }
 
-        /// <summary>As the UI does: My Bookmarks asks the plugin for its root, which becomes a graph root node.</summary>
         private ProjectGraph OpenGraph(out Artifact root)
         {
-            ProjectGraph g = new ProjectGraph("test");
-            g.AddPlugin(fx.Plugin);
-            ((FetcherFacade) g.MyCache).StartRetrieval();
-            Artifact myBookmarks = new Artifact(ArtifactTypes.MyBookmarks, "My Bookmarks", "pex://MyBookmarks");
-            myBookmarks.Graph = g;
-            root = ((ArtifactProviderNatural) fx.Plugin).GetConnected(myBookmarks).Single();
-            g.AddNode(root, null);
-            g.Refresh(root, ElementUpdateKind.Children, 2, true);
-            return g;
+            return BookmarkGraph.Open(fx.Plugin, b => ((ArtifactProviderNatural) fx.Plugin).GetConnected(b).Single(), 2, out root);
         }
 
         private static string Description(ProjectGraph g, Artifact page)
