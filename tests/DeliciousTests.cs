@@ -135,7 +135,9 @@ namespace Evderen.PExplorer.Tests
                 Assert.Equal("notes on A", page[DP.descriptionAttribute].Value);
             }
 
-            fx.Plugin.Delete(Children(g, tags[1]).Single());
+            // as the menus do: the command offered and enabled for the post, then run
+            Artifact post = Children(g, tags[1]).Single();
+            fx.Plugin.GetAvailableCommands(post).Single(c => c.IsEnabledFor(post)).ExecuteOn(post);
             g.MyCache.Join();
 
             Assert.DoesNotContain(fx.Server.PostsOf("alice"), p => p.Url == "http://example.com/a");

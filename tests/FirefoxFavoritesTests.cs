@@ -102,6 +102,27 @@ namespace Evderen.PExplorer.Tests
         }
 
         [Fact]
+        public void FoldersRefreshedTogetherEachListTheirOwnBookmarks()
+        {
+            Artifact root;
+            ProjectGraph g = OpenGraph(out root);
+            g.MyCache.Join();
+            Artifact[] listed = { root, root.Children.Single(x => x.Name == "Bookmarks Toolbar"), root.Children.Single(x => x.Name == "News") };
+
+            for (int round = 0; round < 100; round++)
+            {
+                // each refresh is a work item of its own, so the pool fetches them on several threads
+                foreach (Artifact a in listed)
+                    g.Refresh(a, ElementUpdateKind.Children);
+                g.MyCache.Join();
+                Assert.Equal(new[] { "Bookmarks Toolbar", "News", "Top level" }, Names(root));
+                Assert.Equal(new[] { "Toolbar link" }, Names(listed[1]));
+                Assert.Equal(new[] { "World news", "Weather" }, Names(listed[2]));
+            }
+            g.Dispose();
+        }
+
+        [Fact]
         public void DeletingABookmarkRewritesTheFileAndTheListing()
         {
             Artifact root;

@@ -128,6 +128,14 @@ namespace Evderen.PExplorer.Tests
             g.Dispose();
         }
 
+        /// <summary>As the menus do: the command the plugin offers and enables for the item, then run.</summary>
+        private void Delete(Artifact item)
+        {
+            Command delete = fx.Plugin.GetAvailableCommands(item).Single(c => c.IsEnabledFor(item));
+            Assert.Equal("Delete", delete.Text);
+            delete.ExecuteOn(item);
+        }
+
         [Fact]
         public void DeletingAFavoriteAndAFolderRemovesThem()
         {
@@ -137,13 +145,12 @@ namespace Evderen.PExplorer.Tests
             Artifact old = archive.Children.Single(x => x.Name == "Old");
             Artifact gone = old.Children.Single(x => x.Name == "Gone");
 
-            // a page is deleted by the plugin itself: the graph hands pages to the search plugin
-            ((ArtifactDeleter) fx.Plugin).Delete(gone);
+            Delete(gone);
             Assert.False(File.Exists(Path.Combine(IEFavoritesFixture.Folder, "Archive", "Old", "Gone.url")));
             g.MyCache.Join();
             Assert.Equal(new[] { "Inner" }, old.Children.Select(x => x.Name).ToArray());
 
-            g.Delete(old);
+            Delete(old);
             Assert.False(Directory.Exists(Path.Combine(IEFavoritesFixture.Folder, "Archive", "Old")));
             g.MyCache.Join();
             Assert.Empty(archive.Children);

@@ -361,6 +361,7 @@ namespace Evderen.PExplorer.DeliciousPlugin
 					result.Add(new ChangeLoginCommand(art.Graph));
 				}
 			}
+			result.Add(new DeleteBookmarkCommand()); // enabled for posts only
 
 			return result.ToArray();
 		}

@@ -68,15 +68,19 @@ namespace Evderen.PExplorer.FirefoxFavoritesPlugin
             }
             if (item.Type == ArtifactTypeFirefoxRoot || item.Type == ArtifactTypeFirefoxFolder)
             {
-                try
+                // the pool fetches folders on several threads, and FavoritesManager keeps one table
+                lock (FavoritesManager.FavoritesTable)
                 {
-                    FavoritesManager.Reload();
+                    try
+                    {
+                        FavoritesManager.Reload();
+                    }
+                    catch (FavoritesManager.FavoritesManagerException x)
+                    {
+                        throw new BackendException(x.Message, x);
+                    }
+                    return FavoritesManager.GetBookmarks(item.Uri).ConvertAll(b => b.ToArtifact(item)).ToArray();
                 }
-                catch (FavoritesManager.FavoritesManagerException x)
-                {
-                    throw new BackendException(x.Message, x);
-                }
-                return FavoritesManager.GetBookmarks(item.Uri).ConvertAll(b => b.ToArtifact(item)).ToArray();
             }
             return null;
         }
@@ -87,13 +91,15 @@ namespace Evderen.PExplorer.FirefoxFavoritesPlugin
             Artifact newArtifact;
             if (type == ArtifactTypeFirefoxFolder)
             {
-                FavoritesManager.AddFolder(newName, parentPath);
+                lock (FavoritesManager.FavoritesTable)
+                    FavoritesManager.AddFolder(newName, parentPath);
                 newArtifact = new Folder(newName, parentPath + '/' + newName).ToArtifact(after);
             }
             else if (type == ArtifactTypeWebPage)
             {
                 string descr = attributes.ContainsKey("Description") ? attributes["Description"].ToString() : "";
-                FavoritesManager.AddBookmark(uri, newName, descr, parentPath);
+                lock (FavoritesManager.FavoritesTable)
+                    FavoritesManager.AddBookmark(uri, newName, descr, parentPath);
                 newArtifact = new Bookmark(newName, uri, parentPath + '/' + uri) { Description = descr }.ToArtifact(after);
             }
             else

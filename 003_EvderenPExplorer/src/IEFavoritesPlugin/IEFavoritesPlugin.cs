@@ -108,7 +108,7 @@ namespace Evderen.PExplorer.IEFavoritesPlugin
 
         public Command[] GetAvailableCommands(Element item)
         {
-            return new Command[0]; //es muss eine leere Liste zurückgegeben werden, anstatt null
+            return new Command[] { new DeleteBookmarkCommand() }; // enabled for IE folders and favorites only
         }
 
         public Artifact Create(string newName, ArtifactType type, string uri, Artifact after, RelationType conectionType, Dictionary<string, object> attributes)

@@ -34,7 +34,8 @@ namespace Evderen.PExplorer.FirefoxFavoritesPlugin.Commands
         public void ExecuteOn(Element item)
         {
             var artifact = item as Artifact;
-            FavoritesManager.Delete(Util.GetPath(artifact));
+            lock (FavoritesManager.FavoritesTable)
+                FavoritesManager.Delete(Util.GetPath(artifact));
             string parentPath = Util.GetParentPath(artifact);
             // A parent whose path equals the root's URI is looked up with the root type; any other
             // parent is looked up with the folder type.
