@@ -29,9 +29,9 @@ namespace Evderen.PExplorer.Tests
 
         public DesktopSearchTests()
         {
-            Write("docs/alpha report.html", "<html><body>quarterly numbers</body></html>");
+            Write("docs/alpha report.html", "<html><head><meta name=\"author\" content=\"Ann Lee\"></head><body>quarterly numbers</body></html>");
             Write("docs/notes.html", "<html><body>The annual REPORT is late.</body></html>");
-            Write("docs/other.html", "<html><body>nothing here</body></html>");
+            Write("docs/other.html", "<html><head><meta content='Ann Lee' name='author'></head><body>nothing here</body></html>");
             Write("docs/sub/report draft.md", "draft");
             Environment.SetEnvironmentVariable(CSearchManagerClass.FolderVariable, folder);
 
@@ -118,6 +118,23 @@ namespace Evderen.PExplorer.Tests
         {
             string[] written = Enumerable.Range(0, 250).Select(i => Write("many/file " + i.ToString("000") + ".md", "paged " + i)).ToArray();
             Assert.Equal(Sorted(written), Sorted(Children(RunDesktopSearch("paged")).Select(f => f.Uri)));
+        }
+
+        [Fact]
+        public void AFileByAnAuthorLeadsToThatAuthorsFilesOnly()
+        {
+            Write("docs/minutes.html", "<html><head><meta name=\"author\" content=\"Bob Ray\"></head><body>quarterly <b>minutes</b></body></html>");
+            Artifact[] files = Children(RunDesktopSearch("quarterly"));
+            Artifact alpha = files.Single(f => f.Name == "alpha report.html");
+            Assert.Equal("quarterly numbers", alpha[graph.AttributeRegistry.ForName("Description")].Value);
+
+            Artifact sameAuthor = Children(alpha).Single(a => a.Name == "Same author: Ann Lee");
+            Assert.Equal(Paths("docs/alpha report.html", "docs/other.html"), Sorted(Children(sameAuthor).Select(f => f.Uri)));
+            Assert.Contains(Children(files.Single(f => f.Name == "minutes.html")), a => a.Name == "Same author: Bob Ray");
+
+            Artifact draft = Children(RunDesktopSearch("draft")).Single();
+            Assert.Equal("draft", draft[graph.AttributeRegistry.ForName("Description")].Value);
+            Assert.DoesNotContain(Children(draft), a => a.Name.StartsWith("Same author"));
         }
 
         /// <summary>A file reached by a link has no author; its "Same date" still carries its date.</summary>

@@ -3,14 +3,17 @@
  * SELECT columns FROM SystemIndex WHERE conditions joined by AND [ORDER BY column [ASC|DESC]], over
  * every file under a folder. A CONTAINS(*,'word') condition holds when the file name or the file's
  * text holds the word (any case); column = 'value' compares a column's text, any case. Columns:
- * System.ItemFolderPathDisplay, System.FileName, System.Author and System.Search.AutoSummary (none
- * known: DBNull), System.Search.Rank (how often the words occur, at most 1000), System.DateModified
- * (last write, compared as its short date) and System.Search.Store ("FILE"). Rows of equal sort key
- * keep path order, so the same query always gives the same order.
+ * System.ItemFolderPathDisplay, System.FileName, System.Author (an HTML file's
+ * <meta name="author" content="...">, else DBNull), System.Search.AutoSummary (the start of the
+ * file's text, an HTML file's without markup; DBNull for a binary file), System.Search.Rank (how
+ * often the words occur, at most 1000), System.DateModified (last write, compared as its short
+ * date) and System.Search.Store ("FILE"). Rows of equal sort key keep path order, so the same query
+ * always gives the same order.
  */
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 
@@ -25,6 +28,15 @@ namespace ADODB
         private static readonly Regex Condition = new Regex(
             @"\G\s*(?:AND\s+)?(?:CONTAINS\(\*,\s*'(?<word>(?:[^']|'')*)'\)|(?<column>[\w.]+)\s*=\s*'(?<value>(?:[^']|'')*)')\s*",
             RegexOptions.IgnoreCase);
+
+        private static readonly Regex MetaAuthor = new Regex(
+            @"<meta\s(?=[^>]*\bname\s*=\s*[""']author[""'])[^>]*\bcontent\s*=\s*(?:""(?<author>[^""]*)""|'(?<author>[^']*)')",
+            RegexOptions.IgnoreCase);
+
+        private static readonly Regex Markup = new Regex(@"<!--.*?-->|<(script|style)\b.*?</\1\s*>|<[^>]*>",
+            RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        private const int SummaryLength = 256;
 
         internal static List<object[]> Query(string folder, string sql)
         {
@@ -177,8 +189,10 @@ namespace ADODB
                     case "System.FileName":
                         return name;
                     case "System.Author":
+                        Match author = IsHtml ? MetaAuthor.Match(Text) : Match.Empty;
+                        return author.Success ? (object)WebUtility.HtmlDecode(author.Groups["author"].Value) : DBNull.Value;
                     case "System.Search.AutoSummary":
-                        return DBNull.Value;
+                        return Summary();
                     case "System.Search.Rank":
                         return rank;
                     case "System.DateModified":
@@ -187,6 +201,26 @@ namespace ADODB
                         return "FILE";
                 }
                 throw new COMException("Column does not exist: " + column);
+            }
+
+            private bool IsHtml
+            {
+                get
+                {
+                    string extension = System.IO.Path.GetExtension(Path);
+                    return extension.Equals(".html", StringComparison.OrdinalIgnoreCase) || extension.Equals(".htm", StringComparison.OrdinalIgnoreCase);
+                }
+            }
+
+            private object Summary()
+            {
+                if (Text.IndexOf('\0') >= 0)
+                {
+                    return DBNull.Value;
+                }
+                string s = IsHtml ? WebUtility.HtmlDecode(Markup.Replace(Text, " ")) : Text;
+                s = Regex.Replace(s, @"\s+", " ").Trim();
+                return s.Length > SummaryLength ? s.Substring(0, SummaryLength) : s;
             }
         }
     }
