@@ -546,13 +546,19 @@ namespace Evderen.PExplorer.UI
 
         /// <summary>
         /// Shows "Checking for updates..." on the UI thread and then does the check on a new
-        /// thread, passing the flag boxed as the thread's start parameter.
+        /// thread, passing the flag boxed as the thread's start parameter. A download-only check
+        /// stays silent, and while a check or a download runs the status keeps its text.
         /// </summary>
         private void StartBgCheckForUpdate(bool onlyDownloaded)
         {
-            txbUpdateStatus.Visibility = Visibility.Visible;
-            txbUpdateStatus.Text = "Checking for updates...";
-            sepUpdate.Visibility = txbUpdateStatus.Visibility;
+            if (downloadingUpdate || checkingForUpdate)
+                return;
+            if (!onlyDownloaded)
+            {
+                txbUpdateStatus.Visibility = Visibility.Visible;
+                txbUpdateStatus.Text = "Checking for updates...";
+                sepUpdate.Visibility = txbUpdateStatus.Visibility;
+            }
 
             new Thread(CheckForUpdate).Start(onlyDownloaded);
         }

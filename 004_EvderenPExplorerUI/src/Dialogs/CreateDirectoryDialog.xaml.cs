@@ -3,7 +3,7 @@
  * DialogResult true only for a non-empty name that no child of that parent already uses, and
  * FolderName and SelectedFolder are then read by the caller. The combo box handlers pair AddOffset
  * on the selected folder when the list opens with RemoveOffset on the folder that becomes
- * selected.
+ * selected, which is that same folder again when the list closes without a choice.
  */
 using System.Collections.Generic;
 using System.Windows;
@@ -13,6 +13,8 @@ namespace Evderen.PExplorer.UI.Dialogs
 {
     public partial class CreateDirectoryDialog : Window
     {
+        private PFolder openedFolder;
+
         public string FolderName
         {
             get
@@ -98,22 +100,32 @@ namespace Evderen.PExplorer.UI.Dialogs
 
                 PFolder val = cb.SelectedItem as PFolder;
                 val.AddOffset();
-                // Clearing the selection raises SelectionChanged with no added item, and that
-                // handler sets index 0 again.
+                // Clearing the selection lets choosing the same folder raise SelectionChanged;
+                // the folder is selected again when the list closes without a choice.
+                openedFolder = val;
                 cb.SelectedItem = null;
+            }
+        }
+
+        private void Combo_DropDownClosed(object sender, System.EventArgs e)
+        {
+            ComboBox cb = sender as ComboBox;
+            if (cb.SelectedItem == null)
+            {
+                cb.SelectedItem = openedFolder;
             }
         }
 
         private void Combo_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // A newly selected folder gets RemoveOffset; an empty selection falls back to the
-            // first item.
+            // A newly selected folder gets RemoveOffset; an empty selection outside an open list
+            // falls back to the first item.
             if (e.AddedItems.Count > 0 && e.AddedItems[0] != null)
             {
                 var selected = e.AddedItems[0] as PFolder;
                 selected.RemoveOffset();
             }
-            else
+            else if (!(sender as ComboBox).IsDropDownOpen)
             {
                 ComboBox cb = sender as ComboBox;
                 cb.SelectedIndex = 0;

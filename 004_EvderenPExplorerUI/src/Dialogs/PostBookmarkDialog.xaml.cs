@@ -395,7 +395,7 @@ namespace Evderen.PExplorer.UI.Dialogs
             if (tagsFoundInPage.Value != null)
             {
                 List<string> parsedTags = ParseTags(tagsFoundInPage.Value.ToString());
-                if (DeliciousRoot.Children != null)
+                if (DeliciousRoot != null && DeliciousRoot.Children != null)
                 {
                     IEnumerable<Artifact> artifacts = DeliciousRoot.Children.Where((x) => parsedTags.Contains(x.Name));
                     if (artifacts.Count() != 0)
@@ -489,18 +489,20 @@ namespace Evderen.PExplorer.UI.Dialogs
         }
 
         /// <summary>
-        /// Subscribes to root updates so login and name changes made elsewhere refresh the dialog
-        /// through ArtifactUpdated. When logged in it builds the tag blocks, enables the box and
+        /// Subscribes once to root updates so login and name changes made elsewhere refresh the
+        /// dialog through ArtifactUpdated. When logged in it builds the tag blocks, enables the box and
         /// hides the login link; otherwise it disables the target.
         /// </summary>
         private void LoadDelicious()
         {
             if(_graph.Root.Children == null)
                 return;
+            Artifact subscribedRoot = DeliciousRoot;
             DeliciousRoot = _graph.Root.Children.FirstOrDefault(x => x.Type.Name == "EVDEREN::P-Navigator::Delicious::Root");
             if(DeliciousRoot != null)
             {
-                _graph.Notifier.Subscribe(DeliciousRoot, ArtifactUpdated);
+                if (!DeliciousRoot.Equals(subscribedRoot))
+                    _graph.Notifier.Subscribe(DeliciousRoot, ArtifactUpdated);
                 imDelicious.Source = ImageStorage.GetSource("EVDEREN::P-Navigator::Delicious::Root");
                 if (DeliciousIsLoggedIn())
                 {
