@@ -131,6 +131,7 @@ namespace Evderen.PExplorer.Core.Impl {
             }
             if (collection is ArtifactEnumerableComposite) {
                 collection.Add(tail);
+                return collection;
             }
             Artifact start = collection.Start;
             List<IArtifactEnumerable> res = new List<IArtifactEnumerable>();

@@ -262,6 +262,8 @@ namespace Evderen.PExplorer.Core.Util {
     }
 
     void ICollection<Artifact>.CopyTo(Artifact[] array, int arrayIndex) {
+      for (int i = 0; i < ((ICollection<Artifact>) this).Count && Fetch(i); i++) {
+      }
       if (Graph != null) {
         foreach (Artifact item in artifacts) {
           if (item != null) {

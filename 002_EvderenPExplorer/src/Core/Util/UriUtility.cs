@@ -94,7 +94,7 @@ namespace Evderen.PExplorer.Core.Util
                 hostUrl = Regex.Replace(hostUrl, @"^www\.", "");
             }
             candidateUrl = GetHost(candidateUrl);
-            return (candidateUrl.EndsWith(hostUrl));
+            return (candidateUrl == hostUrl || candidateUrl.EndsWith("." + hostUrl));
         }
 
 
@@ -137,9 +137,10 @@ namespace Evderen.PExplorer.Core.Util
             // The pattern accepts an optional http, https, ftp or ftps scheme or a leading ~/ or
             // /, then an optional user:password@. Next comes a host of at least two dot-separated
             // labels ending in a 2 to 5 character label, then an optional port of up to five
-            // digits. It ends with an optional path, a file name with a 3 or 4 character
-            // extension, and query pairs. The Regex is built anew on every call.
-            Regex uriValidator = new Regex(@"^((ht|f)tp(s?)\:\/\/|~/|/)?([\w]+:\w+@)?([0-9a-zA-Z]{1}([\w\-]+\.)+([\w]{2,5}))(:[\d]{1,5})?((/?\w+/)+|/?)(\w+\.[\w]{3,4})?((\?\w+=\w+)?(&\w+=\w+)*)?", RegexOptions.IgnoreCase);
+            // digits. Then come an optional path, a file name with a 3 or 4 character extension,
+            // and query pairs; the rest of the input holds no white space. The Regex is built
+            // anew on every call.
+            Regex uriValidator = new Regex(@"^((ht|f)tp(s?)\:\/\/|~/|/)?([\w]+:\w+@)?([0-9a-zA-Z]{1}([\w\-]+\.)+([\w]{2,5}))(:[\d]{1,5})?((/?\w+/)+|/?)(\w+\.[\w]{3,4})?((\?\w+=\w+)?(&\w+=\w+)*)?\S*$", RegexOptions.IgnoreCase);
             return uriValidator.IsMatch(input);
         }
     }

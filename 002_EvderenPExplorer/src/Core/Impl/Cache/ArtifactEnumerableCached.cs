@@ -250,7 +250,7 @@ namespace Evderen.PExplorer.Core.Impl.Cache
                             return false;
                         Logging.Debug(string.Format("EnqueueIndex4: {0}[next]", wrapped));
                         owner.cache.threadPool.QueueWorkItem(owner.GetArtifactByIndex, Math.Min(wrapped.Index + 20, owner.wrapped.Count - 1), owner.AfterPoolFetch, WorkItemPriority.AboveNormal);
-                        return true;
+                        return false;
                     }
                     return ((IEnumerator) wrapped).MoveNext();
                 }

@@ -188,7 +188,7 @@ namespace Evderen.PExplorer.Core.Impl.Cache
 
                 {
                     updateKind |= accomplishedKind;
-                    AfterPoolFetch(true, cacheItem.children, accomplishedKind, ex);
+                    AfterPoolFetch(false, cacheItem.children, accomplishedKind, ex);
                 }
             }
             return updateKind;
@@ -421,7 +421,7 @@ namespace Evderen.PExplorer.Core.Impl.Cache
             wrapped.AddNode( item, parent );
             
             var cached = artifactCache.GetOrCreate(parent ?? ((IProjectGraph) this).Root);
-            if (cached!=null && cached.connectionsState != ArtifactCache.ElementState.NotFetched)
+            if (cached!=null && cached.children != null)
                 cached.children.Add(item);
 
             artifactCache.GetOrCreate(item);
@@ -464,7 +464,7 @@ namespace Evderen.PExplorer.Core.Impl.Cache
                 }
                 catch (Exception ex)
                 {
-                    AfterPoolFetch(true, item, accomplishedKind, ex);
+                    AfterPoolFetch(false, item, accomplishedKind, ex);
                 }
             }
         }
