@@ -76,6 +76,14 @@ namespace Evderen.PExplorer.Tests
             string[] links = HTMLParser.HTMLParser.GetLinksDirty(html, "http://site.com/");
             Assert.Contains("http://site.com/docs/a.html", links);
             Assert.Contains("http://other.org/b", links);
+
+            // two style blocks, a self-closing break, a surrogate reference, a meta value of blanks and a single-quoted link
+            string page = "<html><head><meta name=\"keywords\" content= ></head><body><style>a{}</style>Between styles" +
+                          "<style>b{}</style>line one<br/>line two &#xD800;<a href='/docs/c.html'>C</a></body></html>";
+            stripped = HTMLParser.HTMLParser.StripHTML(page);
+            Assert.Contains("Between styles", stripped.Text);
+            Assert.Contains("line one\rline two", stripped.Text);
+            Assert.Contains("http://site.com/docs/c.html", HTMLParser.HTMLParser.GetLinksDirty(page, "http://site.com/"));
         }
 
         [Fact]

@@ -26,9 +26,9 @@ namespace Evderen.PExplorer.HTMLParser
         /// <summary>
         /// Matches a lowercase " href" preceded by a space, with an optional opening quote; group 1
         /// is the whole target, group 2 the optional http or https scheme, group 3 the rest, and
-        /// the target ends at a double quote, whitespace or '&gt;'.
+        /// the target ends at a single or double quote, whitespace or '&gt;'.
         /// </summary>
-        const String linkRegex = " href=['\"]?((https?://)?([^\\\"\\s\\>\\r\\n]+))"; 
+        const String linkRegex = " href=['\"]?((https?://)?([^'\\\"\\s\\>\\r\\n]+))"; 
         /// <summary>
         /// Targets that begin with any of these (compared case-insensitively) are dropped before
         /// URI resolution.
@@ -181,7 +181,7 @@ namespace Evderen.PExplorer.HTMLParser
                          @"(<( )*(/)( )*style( )*>)", "</style>",
                          RegexOptions.IgnoreCase);
             stripped = Regex.Replace(stripped,
-                         @"(<style>).*(</style>)", String.Empty,
+                         @"(<style>).*?(</style>)", String.Empty,
                          RegexOptions.IgnoreCase);
             // Table cells become tabs; since all original tabs were removed above, these are the
             // only tabs in the output.
@@ -190,7 +190,7 @@ namespace Evderen.PExplorer.HTMLParser
             // br, li, div, tr and p become carriage returns, which are the only line breaks left
             // in the output because the original CR and LF were turned into spaces above.
             stripped = Regex.Replace(stripped,
-                         @"<( )*br( )*>", "\r",
+                         @"<( )*br( )*(/)?>", "\r",
                          RegexOptions.IgnoreCase);
             stripped = Regex.Replace(stripped,
                          @"<( )*li( )*>", "\r",
@@ -364,9 +364,9 @@ namespace Evderen.PExplorer.HTMLParser
             if (Char.ToUpper(matchStr[2]) == 'X') { numStyle = NumberStyles.HexNumber; hexOffset = 3;}
             String wclCode = matchStr.Substring(hexOffset, matchStr.Length-hexOffset-1);
             int intGlyph = 0;
-            // If the digits do not parse, for example hex letters without the 'x', the reference
-            // is returned unchanged.
-            if (!Int32.TryParse(wclCode, numStyle, null, out intGlyph)) { return matchStr; }
+            // If the digits do not parse, for example hex letters without the 'x', or name a
+            // surrogate, which is no character by itself, the reference is returned unchanged.
+            if (!Int32.TryParse(wclCode, numStyle, null, out intGlyph) || (intGlyph >= 0xD800 && intGlyph <= 0xDFFF)) { return matchStr; }
             String realChar = Char.ConvertFromUtf32(intGlyph); 
             return realChar;
         }
@@ -460,6 +460,7 @@ namespace Evderen.PExplorer.HTMLParser
                         c = source[i];
                         if (!delim.Contains(c)) break;
                     }
+                    if (i == source.Length) return "";
                     int c_strPos = i;
                     int c_end = -1;
                     // A quoted value ends at the matching quote; for charset='koi8-r' the result
@@ -553,7 +554,7 @@ namespace Evderen.PExplorer.HTMLParser
                         c = source[i];
                         if (!delim.Contains(c)) break;
                     }
-                    c = source[i];
+                    c = i < source.Length ? source[i] : ' ';
                     // Only double quotes delimit a value; a single-quoted value is read up to the
                     // next whitespace with its quote marks kept.
                     if (c == '"')

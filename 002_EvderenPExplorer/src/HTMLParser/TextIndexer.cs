@@ -163,8 +163,8 @@ namespace Evderen.PExplorer.HTMLParser {
                             if (item.Value[i].Value > max_count) {
                                 max_count = item.Value[i].Value;
                                 max_phrase = item.Value[i].Key;
-                                sum += item.Value[i].Value;
                             }
+                            sum += item.Value[i].Value;
                         }
 
                         if (sum >= FrequencyLimiterMinValue)

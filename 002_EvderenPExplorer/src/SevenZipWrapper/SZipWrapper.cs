@@ -62,6 +62,8 @@ namespace Evderen.PExplorer.SevenZipWrapper
             compress.StartInfo.CreateNoWindow = true;
 
             compress.Start();
+            compress.BeginOutputReadLine();
+            compress.BeginErrorReadLine();
 
             compress.WaitForExit();
 
@@ -94,7 +96,8 @@ namespace Evderen.PExplorer.SevenZipWrapper
             extract.StartInfo.CreateNoWindow = true;
 
             extract.Start();
-
+            extract.BeginOutputReadLine();
+            extract.BeginErrorReadLine();
 
             extract.WaitForExit();
 
@@ -108,14 +111,14 @@ namespace Evderen.PExplorer.SevenZipWrapper
         private static string BuildCompressionCommandString(string inputFile, string outputFile, CompressionTypes compression, uint volumeSize)
         {
             // Placeholders are replaced one at a time. For example, output out.7z, input data.bin,
-            // GOOD and volumeSize 1024 give  a "<full path>\out.7z" "data.bin" -mx=7 -v1024k,
-            // where the volume size is in kilobytes and the archive path is resolved against this
-            // process's current directory.
+            // GOOD and volumeSize 1024 give  a "<full path>\out.7z" "<full path>\data.bin" -mx=7
+            // -v1024k, where the volume size is in kilobytes and both paths are resolved against
+            // this process's current directory.
             string command = " a @arch @file @compType @volume";
 
             command = command.Replace("@arch", "\"" + Path.GetFullPath(outputFile) + "\"");
 
-            command = command.Replace("@file", "\"" + inputFile + "\"");
+            command = command.Replace("@file", "\"" + Path.GetFullPath(inputFile) + "\"");
 
             command = command.Replace("@compType", "-mx=" + (int)compression);
 

@@ -22,12 +22,10 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
             MouseLeftButtonUp += (sender, e) => Content = IsStayPressed ? Resources["pressed"] : Resources["normal"];
         }
 
-        public ImagedButton( Image normal, Image highighted )
+        public ImagedButton( Image normal, Image highighted ) : this()
         {
-            InitializeComponent();
             NormalState = normal;
             HighlightedState = highighted;
-            IsStayPressed = false;
         }
 
         public void LetPressed()
