@@ -26,6 +26,7 @@ namespace Evderen.PExplorer.Tests
         private readonly string folder = Path.Combine(Path.GetTempPath(), "desktopsearch-" + Guid.NewGuid().ToString("N"));
         private readonly ProjectGraph graph = new ProjectGraph("test");
         private readonly Artifact searchesRoot = new Artifact("EVDEREN::P-Navigator::Searches", "Searches", "pex://Searches");
+        private readonly DesktopSearchJobs plugin = new DesktopSearchJobs();
 
         public DesktopSearchTests()
         {
@@ -35,7 +36,7 @@ namespace Evderen.PExplorer.Tests
             Write("docs/sub/report draft.md", "draft");
             Environment.SetEnvironmentVariable(CSearchManagerClass.FolderVariable, folder);
 
-            graph.AddPlugin(new DesktopSearchJobs());
+            graph.AddPlugin(plugin);
             graph.AddNode(searchesRoot, null);
             ((FetcherFacade) graph.MyCache).StartRetrieval();
         }
@@ -110,6 +111,8 @@ namespace Evderen.PExplorer.Tests
             Assert.Equal(new[] { "Outbound links", "Same folder: " + Path.Combine(folder, "docs"), "Same date: " + new DateTime(2009, 7, 2).ToShortDateString() },
                          related.Select(a => a.Name).ToArray());
 
+            // the count asked before any page is fetched leaves out the subfolder's file, as the page does
+            Assert.Equal(3, ((ArtifactProviderNaturalPaged) plugin).GetConnectedCount(related[1]));
             Assert.Equal(Paths("docs/alpha report.html", "docs/notes.html", "docs/other.html"), Sorted(Children(related[1]).Select(f => f.Uri)));
         }
 

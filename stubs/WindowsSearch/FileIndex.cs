@@ -2,7 +2,8 @@
  * Part of the plain stand-in for Windows Search: answers the SQL that CSearchQueryHelper writes,
  * SELECT columns FROM SystemIndex WHERE conditions joined by AND [ORDER BY column [ASC|DESC]], over
  * every file under a folder. A CONTAINS(*,'word') condition holds when the file name or the file's
- * text holds the word (any case); column = 'value' compares a column's text, any case. Columns:
+ * text holds the word (any case); SCOPE = 'file:dir' holds for the files under dir, at any depth;
+ * column = 'value' compares a column's text, any case. Columns:
  * System.ItemFolderPathDisplay, System.FileName, System.Author (an HTML file's
  * <meta name="author" content="...">, else DBNull), System.Search.AutoSummary (the start of the
  * file's text, an HTML file's without markup; DBNull for a binary file), System.Search.Rank (how
@@ -149,6 +150,16 @@ namespace ADODB
             {
                 foreach (var condition in equals)
                 {
+                    if (condition.Key.Equals("SCOPE", StringComparison.OrdinalIgnoreCase))
+                    {
+                        char separator = System.IO.Path.DirectorySeparatorChar;
+                        string dir = condition.Value.Substring("file:".Length).TrimEnd(separator) + separator;
+                        if (!(System.IO.Path.GetDirectoryName(Path) + separator).StartsWith(dir, StringComparison.OrdinalIgnoreCase))
+                        {
+                            return false;
+                        }
+                        continue;
+                    }
                     object value = Value(condition.Key);
                     string s = value is DateTime ? ((DateTime)value).ToShortDateString() : Convert.ToString(value);
                     if (!string.Equals(s, condition.Value, StringComparison.OrdinalIgnoreCase))

@@ -4,8 +4,9 @@
  * "index" is every file under the folder that the environment variable WINDOWS_SEARCH_FOLDER names;
  * without that folder, creating the search manager fails as it does on a Windows without the
  * service. The query helper turns a user query into the SQL that ADODB.ConnectionClass (Adodb.cs)
- * answers: each word becomes CONTAINS(*,'word') (file name or text), folder:"dir", author:(x) and
- * date:d become equality conditions on the folder, author and last-write date columns.
+ * answers: each word becomes CONTAINS(*,'word') (file name or text), folder:"dir" becomes
+ * SCOPE='file:dir' (the folder and its subfolders, as the service searches it), author:(x) and
+ * date:d become equality conditions on the author and last-write date columns.
  */
 using System;
 using System.Collections.Generic;
@@ -72,7 +73,7 @@ namespace Microsoft.Search.Interop
 
         private static readonly Dictionary<string, string> PropertyColumns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            { "folder", "System.ItemFolderPathDisplay" },
+            { "folder", "SCOPE" },
             { "author", "System.Author" },
             { "date", "System.DateModified" },
         };
@@ -101,7 +102,7 @@ namespace Microsoft.Search.Interop
                 string column;
                 if (m.Groups["property"].Success && PropertyColumns.TryGetValue(m.Groups["property"].Value, out column))
                 {
-                    conditions.Add(column + " = " + Literal(m.Groups["value"].Value));
+                    conditions.Add(column + " = " + Literal((column == "SCOPE" ? "file:" : "") + m.Groups["value"].Value));
                 }
                 else
                 {

@@ -211,7 +211,10 @@ namespace Evderen.PExplorer.DesktopSearchPlugin {
                 }
 
                 string query = DesktopArtifactFactory.QueryFromUri(item.Uri);
-                int count = SearchWrapper.GetResultsCount(query);
+                // counts what GetConnected lists: with the setting on, a same-folder search only that folder's files
+                string folder = DesktopSearchSettings.Default.RestrictSameFolder && item.Type.Name == "EVDEREN::P-Navigator::Desktop::Search::SameFolder"
+                    ? DesktopArtifactFactory.FolderFromUri(item.Uri) : null;
+                int count = SearchWrapper.GetResultsCount(query, folder);
 
                 item[DesktopArtifactFactory.SearchResultCountAttributeType] =
                     new AttributeValue(DesktopArtifactFactory.SearchResultCountAttributeType, count);

@@ -309,6 +309,10 @@ namespace Evderen.PExplorer.InternetSearchPlugin {
                 } catch (IOException ex) {
                     Logging.Error(String.Format("IOException: '{0}':{2}, {1}", ex.Message, item.Uri, httpWebResponse != null ? httpWebResponse.StatusCode.ToString() : ""));
                     return htmlattribute;
+                } finally {
+                    if (httpWebResponse != null) {
+                        httpWebResponse.Close();
+                    }
                 }
 
                 if (item.Graph != null) {

@@ -257,12 +257,13 @@ namespace Evderen.PExplorer.DesktopSearchPlugin.WDSWrapper
 
         /// <summary>
         /// Runs the full query only to read "Results Found"; unlike the paged search, its
-        /// exceptions are not wrapped.
+        /// exceptions are not wrapped. A folder given restricts the query to that folder, as
+        /// GetSqlQuerySameFolder does.
         /// </summary>
-        internal int GetResultsCount(string query)
+        internal int GetResultsCount(string query, string folder)
         {
             Logging.Info(String.Format("[DesktopSearch] - result count requested for query {0}", query));
-            string sqlQuery = queryHelper.GenerateSQLFromUserQuery(query);
+            string sqlQuery = folder == null ? queryHelper.GenerateSQLFromUserQuery(query) : GetSqlQuerySameFolder(query, folder);
             var conn = new ConnectionClass();
             int result = 0;
             try

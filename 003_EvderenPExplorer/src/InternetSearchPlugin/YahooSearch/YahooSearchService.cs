@@ -60,18 +60,18 @@ namespace Evderen.PExplorer.InternetSearchPlugin.YahooSearch {
         private static readonly System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(ResultSet));
         
         internal static ResultSet WebSearch(string query, string type, int start, string format, bool adultOk, bool similarOk, string language, string[] site) {
-            return InternalWebSearch(yahooSearchApiUrl, query, type, start, format, adultOk, similarOk, language, YahooOmitInlinks.None, site);
+            return InternalWebSearch(yahooSearchApiUrl, query, type, start, format, adultOk, similarOk, language, YahooOmitInlinks.None, site, false, false);
         }
 
         internal static ResultSet SiteExplorerSearch(string query, int start, bool domainOnly) {
-            return InternalWebSearch(yahooSiteExplorerApiUrl, query, "", start, "", false, false, "", YahooOmitInlinks.None, null);
+            return InternalWebSearch(yahooSiteExplorerApiUrl, query, "", start, "", false, false, "", YahooOmitInlinks.None, null, domainOnly, false);
         }
 
         internal static ResultSet SiteExplorerInLinkSearch(string query, int start, bool entireSite, YahooOmitInlinks omitInlinks) {
-            return InternalWebSearch(yahooSiteExplorerInLinkApiUrl, query, "", start, "", false, false, "", omitInlinks, null);
+            return InternalWebSearch(yahooSiteExplorerInLinkApiUrl, query, "", start, "", false, false, "", omitInlinks, null, false, entireSite);
         }
 
-        private static ResultSet InternalWebSearch(string apiUrl, string query, string type, int start, string format, bool adultOk, bool similarOk, string language, YahooOmitInlinks omitInlinks, string[] site) {
+        private static ResultSet InternalWebSearch(string apiUrl, string query, string type, int start, string format, bool adultOk, bool similarOk, string language, YahooOmitInlinks omitInlinks, string[] site, bool domainOnly, bool entireSite) {
             if (site != null && site.Length > 30) {
                 throw new System.ArgumentException("Yahoo! can't accept more then 30 sites, sorry");
             }
@@ -106,6 +106,12 @@ namespace Evderen.PExplorer.InternetSearchPlugin.YahooSearch {
             }
             if (omitInlinks == YahooOmitInlinks.Subdomain) {
                 url.Append("&omit_inlinks=subdomain");
+            }
+            if (domainOnly) {
+                url.Append("&domain_only=1");
+            }
+            if (entireSite) {
+                url.Append("&entire_site=1");
             }
 
             if (!string.IsNullOrEmpty(sites)) {
