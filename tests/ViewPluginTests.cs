@@ -15,6 +15,7 @@ namespace Evderen.PExplorer.Tests
         private const string PageType = "EVDEREN::P-Navigator::Page";
         private const string FileType = "EVDEREN::P-Navigator::Desktop::File";
         private const string QueryType = "EVDEREN::P-Navigator::Query";
+        private const string Docx = "application/vnd.openxmlformats-officedocument.wordprocessingml.document";
 
         /// <summary>
         /// The web browser and document preview plugin ctors start preload threads (an STA thread,
@@ -59,6 +60,7 @@ namespace Evderen.PExplorer.Tests
             // a known mime type decides over the extension
             Assert.False(web.AppliesTo(Node(graph, PageType, "http://a.example/get?id=1", "application/msword")));
             Assert.True(web.AppliesTo(Node(graph, PageType, "http://a.example/report-as-html.pdf", "text/html")));
+            Assert.False(web.AppliesTo(Node(graph, PageType, "http://a.example/get?id=3", Docx)));
 
             // a known office flag decides over both
             Artifact flagged = Node(graph, PageType, "http://a.example/flagged.pdf", null);
@@ -86,6 +88,8 @@ namespace Evderen.PExplorer.Tests
                 SetOfficeFlag(graph, flagged, true);
                 Assert.True(office.AppliesTo(flagged));
             }
+            // the open-XML type of an extension the plain text view takes
+            Assert.True(plugins[0].AppliesTo(Node(graph, PageType, "http://a.example/get?id=3", Docx)));
             graph.Dispose();
         }
     }

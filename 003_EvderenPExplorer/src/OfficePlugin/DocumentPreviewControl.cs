@@ -24,10 +24,11 @@ namespace Evderen.PExplorer.OfficePlugin
             // Common naming (for multiple instances)
             _tempFolder = Path.Combine(Path.GetTempPath(), "P-Navigator" + DateTime.Now.ToString("yyyy-MM-dd")) + Path.DirectorySeparatorChar;
 
-            // Clear if it exists
-            if (Directory.Exists(TempFolder)) {
+            // Clear if it exists, once: later instances share the copies in it
+            if (!_tempFolderCleared && Directory.Exists(TempFolder)) {
                 ClearTempFolder();
             }
+            _tempFolderCleared = true;
 
             // Create / recreate and remove files
             if (!Directory.Exists(TempFolder)) {
@@ -52,6 +53,7 @@ namespace Evderen.PExplorer.OfficePlugin
             new Dictionary<string, string>();
 
         private string _tempFolder = "";
+        private static bool _tempFolderCleared;
 
         public DocumentPreviewControl() {
             InitializeComponent();

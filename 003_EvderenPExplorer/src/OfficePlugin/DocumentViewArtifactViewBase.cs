@@ -153,7 +153,7 @@ namespace Evderen.PExplorer.OfficePlugin {
             int dotIndex = originName.LastIndexOf('.');
             string ext = dotIndex >= 0 ? originName.Substring(dotIndex) : "";
             if (!string.IsNullOrEmpty(ext)) {
-                saveFileDialog.Filter = ext + '|' + ext;
+                saveFileDialog.Filter = ext + "|*" + ext;
                 saveFileDialog.AddExtension = true;
             }
 
@@ -169,8 +169,17 @@ namespace Evderen.PExplorer.OfficePlugin {
                     MessageBox.Show("Cannot overwrite file " + saveFileDialog.FileName + ", file is locked", "Error saving file", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
+                catch (UnauthorizedAccessException) {
+                    MessageBox.Show("Cannot overwrite file " + saveFileDialog.FileName + ", access denied", "Error saving file", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
 
-                File.Copy(tmpFile, saveFileDialog.FileName);
+                try {
+                    File.Copy(tmpFile, saveFileDialog.FileName);
+                }
+                catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) {
+                    MessageBox.Show("Cannot save file " + saveFileDialog.FileName + ": " + e.Message, "Error saving file", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
 

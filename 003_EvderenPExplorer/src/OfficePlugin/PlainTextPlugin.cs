@@ -21,7 +21,11 @@ namespace Evderen.PExplorer.OfficePlugin
             "application/vnd.ms-excel",
             "application/msword",
             "application/vnd.ms-powerpoint",
-            "application/vnd.ms-word"
+            "application/vnd.ms-word",
+            "application/vnd.openxmlformats-officedocument.wordprocessingml.document",
+            "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet",
+            "application/vnd.openxmlformats-officedocument.presentationml.presentation",
+            "application/vnd.openxmlformats-officedocument.presentationml.slideshow"
         };
 
         private const string pluginName = "EVDEREN PlainText frontend";

@@ -137,7 +137,11 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
                 "application/vnd.ms-excel",
                 "application/vnd.ms-word", // IE7
                 "application/msword",
-                "application/vnd.ms-powerpoint"};
+                "application/vnd.ms-powerpoint",
+                "application/vnd.openxmlformats-officedocument.wordprocessingml.document",
+                "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet",
+                "application/vnd.openxmlformats-officedocument.presentationml.presentation",
+                "application/vnd.openxmlformats-officedocument.presentationml.slideshow"};
             string simpleType = PLinq.FirstOrDefault(simplified_types, x => x == mime);
             if (simpleType != null) return true;
             return false;

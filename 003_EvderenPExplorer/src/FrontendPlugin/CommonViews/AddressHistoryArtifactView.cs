@@ -181,6 +181,19 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
             {
                 historyControl.AddressItems.Remove(art.Uri);
             }
+            opened.Remove(art.Uri);
+            // the position moves back over each removed entry at or before it
+            for (int i = history.Count - 1; i >= 0; i--)
+            {
+                if (history[i] == art.Uri)
+                {
+                    history.RemoveAt(i);
+                    if (i <= historyPosition && historyPosition > 0)
+                    {
+                        historyPosition--;
+                    }
+                }
+            }
         }
 
         void Callback_TreeArtifactReplaced(TreeArtifact oldArtifact, TreeArtifact newArtifact)
@@ -194,6 +207,11 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
                     historyControl.AddressItems.Remove(oldArtifact.Uri);
                     historyControl.AddressItems.Insert(pos, newArtifact.Uri);
                 }
+                if (opened.Remove(oldArtifact.Uri))
+                {
+                    opened[newArtifact.Uri] = newArtifact;
+                }
+                history = history.ConvertAll(uri => uri == oldArtifact.Uri ? newArtifact.Uri : uri);
                 if (current)
                 {
                     historyControl.AddressText = newArtifact.Uri;

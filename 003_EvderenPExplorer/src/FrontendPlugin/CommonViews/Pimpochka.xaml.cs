@@ -39,7 +39,7 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
     public Pimpochka(Artifact _pimpArtifact)
     {
       this._pimpArtifact = _pimpArtifact;
-      this._LastVisible = Math.Min(GetElementCount(), DefaultElements);
+      this._LastVisible = Math.Min(GetElementCount(), DefaultElements) - 1;
 
       this.DataContext = this;
 
@@ -161,6 +161,7 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
 
     private void Decrease()
     {
+      if (ArtifactEnumerable == null) return;
       lastPressed = btnDecrease;
       SaveCursorPosition();
       LastVisible -= MoveStep;

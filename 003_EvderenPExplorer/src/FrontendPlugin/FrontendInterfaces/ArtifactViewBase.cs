@@ -95,9 +95,15 @@ namespace Evderen.PExplorer.FrontendPlugin.FrontendInterfaces
 
         public abstract FrameworkElement ViewControl { get; }
 
+        private bool updatingTreeArtifacts;
+
         public virtual void Update(TreeArtifact item, ElementUpdateArgs args)
         {
-            this.Update(item.MyArtifact, args);
+            // called by the base Update(Artifact) below: a view that overrides neither has nothing to update
+            if (!this.updatingTreeArtifacts)
+            {
+                this.Update(item.MyArtifact, args);
+            }
         }
 
         public virtual void Update(Artifact item, ElementUpdateArgs args)
@@ -105,9 +111,17 @@ namespace Evderen.PExplorer.FrontendPlugin.FrontendInterfaces
             ICollection<TreeArtifact> allTreeArtifacts = MyPlugin.Callback.TreeArtifactRegistry.GetTreeArtifacts(item);
             if (allTreeArtifacts != null)
             {
-                foreach (TreeArtifact single in allTreeArtifacts)
+                this.updatingTreeArtifacts = true;
+                try
                 {
-                    Update(single, args);
+                    foreach (TreeArtifact single in allTreeArtifacts)
+                    {
+                        Update(single, args);
+                    }
+                }
+                finally
+                {
+                    this.updatingTreeArtifacts = false;
                 }
             }
         }
