@@ -80,6 +80,7 @@ namespace Evderen.PExplorer.Tests
                 Assert.True(office.AppliesTo(Node(graph, FileType, "file:///c:/docs/letter.docx", null)));
                 Assert.True(office.AppliesTo(Node(graph, PageType, "http://a.example/slides.ppt", "unknown")));
                 Assert.True(office.AppliesTo(Node(graph, PageType, "http://a.example/get?id=2", "application/vnd.ms-excel")));
+                Assert.True(office.AppliesTo(Node(graph, PageType, "http://a.example/get?id=3", Docx)));
                 Assert.False(office.AppliesTo(Node(graph, PageType, "http://a.example/index.html", null)));
                 Assert.False(office.AppliesTo(Node(graph, PageType, "http://a.example/report-as-html.pdf", "text/html")));
                 Assert.False(office.AppliesTo(Node(graph, QueryType, "http://a.example/query.pdf", null)));
@@ -88,8 +89,6 @@ namespace Evderen.PExplorer.Tests
                 SetOfficeFlag(graph, flagged, true);
                 Assert.True(office.AppliesTo(flagged));
             }
-            // the open-XML type of an extension the plain text view takes
-            Assert.True(plugins[0].AppliesTo(Node(graph, PageType, "http://a.example/get?id=3", Docx)));
             graph.Dispose();
         }
     }

@@ -59,7 +59,11 @@ namespace Evderen.PExplorer.OfficePlugin {
                                                      "application/vnd.ms-excel",//.xls
                                                      "application/msword",//.doc
                                                      "application/vnd.ms-powerpoint", //.ppt
-                                                     "application/vnd.ms-word" //.doc
+                                                     "application/vnd.ms-word", //.doc
+                                                     "application/vnd.openxmlformats-officedocument.wordprocessingml.document", //.docx
+                                                     "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", //.xlsx
+                                                     "application/vnd.openxmlformats-officedocument.presentationml.presentation", //.pptx
+                                                     "application/vnd.openxmlformats-officedocument.presentationml.slideshow" //.ppsx
                                                  };
         protected override string[] DocumentMimeTypes
         {
