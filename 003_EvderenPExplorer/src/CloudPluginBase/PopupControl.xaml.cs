@@ -1,15 +1,15 @@
 /*
  * A popup body holding plus, minus and equal buttons and a centre image; each click is reported
  * through the ButtonClicked event as a ClickedButton value. The control assumes its Parent is a
- * Popup. It closes that popup when the mouse leaves it, or when a half-second timer finds the
- * pointer more than 50 units from the point recorded at construction. The timer and that start
- * point are static, so every instance shares them.
+ * Popup. It closes that popup when the mouse leaves it, or when a half-second timer on the UI
+ * thread finds the pointer more than 50 units from the point recorded when the popup was shown.
+ * Each instance has its own timer and start point.
  */
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Timers;
+using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 
 namespace Evderen.PExplorer.CloudPluginBase
@@ -33,33 +33,36 @@ namespace Evderen.PExplorer.CloudPluginBase
     {
       InitializeComponent();
 
-      // The pointer position relative to this control at creation is the reference that the timer
-      // measures movement from.
-      startPnt = Mouse.GetPosition(this);
+      secondsTimer.Tick += new EventHandler(onSecondsTimerElapsed);
+      secondsTimer.Interval = TimeSpan.FromMilliseconds(500);
 
-      secondsTimer.Elapsed += new ElapsedEventHandler(onSecondsTimerElapsed);
-      secondsTimer.Interval = 500;
-      secondsTimer.Enabled = true;
+      // Each time the popup shows this control, the pointer position relative to it is the
+      // reference that the timer measures movement from.
+      Loaded += delegate
+      {
+        startPnt = Mouse.GetPosition(this);
+        secondsTimer.IsEnabled = true;
+      };
     }
 
-    public static System.Windows.Point startPnt = new System.Windows.Point();
-    public static Timer secondsTimer = new Timer();
-    public void onSecondsTimerElapsed(object source, ElapsedEventArgs e)
+    public System.Windows.Point startPnt = new System.Windows.Point();
+    public DispatcherTimer secondsTimer = new DispatcherTimer();
+    public void onSecondsTimerElapsed(object source, EventArgs e)
     {
       // The threshold is checked per axis: start (10,10) and current (70,20) give an X distance of
       // 60, which is over 50, so the popup closes.
       int dif = 50;
       // A closed popup stops the timer, but the distance check below still runs on this tick.
       if (!(Parent as Popup).IsOpen)
-        secondsTimer.Enabled = false;
+        secondsTimer.IsEnabled = false;
 
-      System.Windows.Point actp = Mouse.GetPosition(source as IInputElement);
+      System.Windows.Point actp = Mouse.GetPosition(this);
 
       if ((Math.Abs(actp.X - startPnt.X) > dif) ||
           (Math.Abs(actp.Y - startPnt.Y) > dif))
       {
         (Parent as Popup).IsOpen = false;
-        secondsTimer.Enabled = false;
+        secondsTimer.IsEnabled = false;
       }
     }
 

@@ -1,15 +1,15 @@
 /*
  * A popup body with plus, minus, equal and view buttons and a centre image; every click raises
  * ButtonClicked with a ClickedButton value. Parent is assumed to be a Popup. The popup closes when
- * the mouse leaves, or when a 500 ms timer sees the pointer move more than 50 units on either axis
- * from where it was when the control was built. The start point and timer are static members of
- * this class, shared by all its instances and separate from those of PopupControl.
+ * the mouse leaves, or when a 500 ms timer on the UI thread sees the pointer move more than 50
+ * units on either axis from where it was when the popup was shown. Each instance has its own
+ * start point and timer.
  */
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Timers;
+using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 
 namespace Evderen.PExplorer.CloudPluginBase
@@ -34,18 +34,22 @@ namespace Evderen.PExplorer.CloudPluginBase
       InitializeComponent();
 
 
-      // Captured once here; every timer tick compares the current pointer to it.
-      startPnt = Mouse.GetPosition(this);
+      secondsTimer.Tick += new EventHandler(onSecondsTimerElapsed);
+      secondsTimer.Interval = TimeSpan.FromMilliseconds(500);
 
-      secondsTimer.Elapsed += new ElapsedEventHandler(onSecondsTimerElapsed);
-      secondsTimer.Interval = 500;
-      secondsTimer.Enabled = true;
+      // Captured each time the popup shows this control; every timer tick compares the current
+      // pointer to it.
+      Loaded += delegate
+      {
+        startPnt = Mouse.GetPosition(this);
+        secondsTimer.IsEnabled = true;
+      };
 
     }
 
-    public static System.Windows.Point startPnt = new System.Windows.Point();
-    public static Timer secondsTimer = new Timer();
-    public void onSecondsTimerElapsed(object source, ElapsedEventArgs e)
+    public System.Windows.Point startPnt = new System.Windows.Point();
+    public DispatcherTimer secondsTimer = new DispatcherTimer();
+    public void onSecondsTimerElapsed(object source, EventArgs e)
     {
       // Per-axis limit: a start of (0,0) and a pointer at (30,51) exceed it on Y and close the
       // popup.
@@ -53,15 +57,15 @@ namespace Evderen.PExplorer.CloudPluginBase
       // If the popup is already shut, the timer is disabled, yet the distance test below still
       // runs this tick.
       if (!(Parent as Popup).IsOpen)
-        secondsTimer.Enabled = false;
+        secondsTimer.IsEnabled = false;
 
-      System.Windows.Point actp = Mouse.GetPosition(source as IInputElement);
+      System.Windows.Point actp = Mouse.GetPosition(this);
 
       if ((Math.Abs(actp.X - startPnt.X) > dif) ||
           (Math.Abs(actp.Y - startPnt.Y) > dif))
       {
         (Parent as Popup).IsOpen = false;
-        secondsTimer.Enabled = false;
+        secondsTimer.IsEnabled = false;
       }
     }
 

@@ -17,7 +17,6 @@ namespace Evderen.PExplorer.ServerCloudPlugin
             DataContext = SCSettings.Default;
             cbServerAction.Text = SCSettings.Default.SCDefaultrAction;
             cbSortMode.Text = SCSettings.Default.SCDefaultSortMode;
-            SCSettings.Default.PropertyChanged += Default_PropertyChanged;
             this.Loaded += new RoutedEventHandler(SettingsForm_Loaded);
             this.Unloaded += new RoutedEventHandler(SettingsForm_Unloaded);
         }

@@ -28,7 +28,6 @@ namespace Evderen.PExplorer.TagCloudPlugin
             cbAction.Text = TCSettings.Default.TCDefaultAction;
             cbSortMode.Text = TCSettings.Default.TCDefaultSortMode;
 
-            TCSettings.Default.PropertyChanged += new PropertyChangedEventHandler(Default_PropertyChanged);
             this.Loaded += SettingsForm_Loaded;
             this.Unloaded += SettingsForm_Unloaded;
         }
@@ -105,7 +104,7 @@ namespace Evderen.PExplorer.TagCloudPlugin
 
         private void TextBox_LostFocus(object sender, RoutedEventArgs e)
         {
-            if (!int.TryParse(tbMaxWords.Text.ToString(), out TextIndexer.MaxWordsInPhraseLimiter) || TextIndexer.MaxWordsInPhraseLimiter < 0)
+            if (!int.TryParse(tbMaxWords.Text.ToString(), out TextIndexer.MaxWordsInPhraseLimiter) || TextIndexer.MaxWordsInPhraseLimiter <= 0)
             {
                 MessageBox.Show("Please enter value more than 0", "Invalid value", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 TextIndexer.MaxWordsInPhraseLimiter = TextIndexer.defaultMaxWordsInPhraseLimiter;

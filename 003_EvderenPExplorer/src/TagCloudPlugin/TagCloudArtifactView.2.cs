@@ -107,9 +107,12 @@ namespace Evderen.PExplorer.TagCloudPlugin
             else if (com.ArtifactProcessor.IsSearchRoot(a))
             {
                 PrintStatusIfVisible("Loading search folders");
-                int loaded = a.Children.Count<Artifact>(x => x != null && x.Children != null, a.Children.FetchedCount - 1);
+                int loaded = a.Children != null ? a.Children.Count<Artifact>(x => x != null && x.Children != null, a.Children.FetchedCount - 1) : 0;
                  ReportLoadProgress(a.Children != null ? a.Children.Count : 0, loaded);
-                StartFetching(a);
+                if (!dontFetch)
+                {
+                    StartFetching(a);
+                }
             }
         }
 

@@ -501,7 +501,7 @@ namespace Evderen.PExplorer.TagCloudPlugin
             this(0, Visibility.Hidden, TagCount, Visibility.Visible, true, sort, "", "") { }
 
         public TagCloudControlState(int PageCount, int TagCount, Visibility ServerMode, Utils.SortOrder.Mode sort) :
-            this(PageCount, Visibility.Visible, TagCount, Visibility.Visible, true, sort, 
+            this(PageCount, ServerMode, TagCount, Visibility.Visible, true, sort, 
             "", "") { }
 
         public TagCloudControlState(int PageCount, Visibility PageSlider, int TagCount, Visibility TagSlider, bool enablePopup, Utils.SortOrder.Mode sort, 
