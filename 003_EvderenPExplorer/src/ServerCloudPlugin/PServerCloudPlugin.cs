@@ -263,7 +263,10 @@ namespace Evderen.PExplorer.ServerCloudPlugin
                 int pagesFetched = a.Children == null ? 0 : PLinq.Count(a.Children, x => x != null && x.Children != null, a.Children.FetchedCount - 1);
                 ServerCloudControl.UpdateProgress(a.Children == null ? 0 : a.Children.Count, pagesFetched);
 
-                StartFetching(a);
+                if (!dontFetch)
+                {
+                    StartFetching(a);
+                }
             }
         }
 
