@@ -40,10 +40,12 @@ namespace Evderen.PExplorer.Tests
             probe.Start();
             int port = ((IPEndPoint) probe.LocalEndpoint).Port;
             probe.Stop();
-            Server = new BookmarkServer(port, "alice:secret,bob:pw");
+            Server = new BookmarkServer(port, "alice:secret,bob:pw,carol:pw");
             Server.AddPost("alice", new BookmarkServer.Post { Url = "http://example.org/b", Description = "Page B", Extended = "", Tags = "wpf", Time = new DateTime(2024, 1, 10, 0, 0, 0, DateTimeKind.Utc) });
             for (int i = 0; i < 101; i++)
                 Server.AddPost("bob", new BookmarkServer.Post { Url = "http://example.net/" + i, Description = "Day " + i, Extended = "", Tags = "many", Time = new DateTime(2024, 1, 1, 12, 0, 0, DateTimeKind.Utc).AddDays(i) });
+            for (int i = 0; i < 101; i++) // the two oldest on one day: posts/get of that day brings the 101st
+                Server.AddPost("carol", new BookmarkServer.Post { Url = "http://example.com/" + i, Description = "Note " + i, Extended = "", Tags = "daily", Time = new DateTime(2024, 1, 1, 12, 0, 0, DateTimeKind.Utc).AddDays(i).AddHours(i == 0 ? 12 : 0) });
             Server.Start();
             DeliciousSettings.Default.ServiceAddress = "http://127.0.0.1:" + port + "/v1/";
             CredentialManager.FilePath = Path.Combine(folder, "delicious.credential");
@@ -161,6 +163,45 @@ namespace Evderen.PExplorer.Tests
             Task<Artifact[]> listing = Task.Run(() => Children(g, many));
             Assert.Same(listing, await Task.WhenAny(listing, Task.Delay(TimeSpan.FromSeconds(60))));
             Assert.Equal(100, (await listing).Length);
+            g.Dispose();
+        }
+
+        [Fact]
+        public void APageOfATagHoldsOnlyItsOwnPostsOnceLaterPostsAreLoaded()
+        {
+            DP.ChangeCredential("carol", "pw");
+            Artifact root;
+            ProjectGraph g = OpenGraph(out root);
+            Artifact daily = Children(g, root).Single();
+            Assert.Equal(101, daily[DP.countAttrubute].Value);
+
+            Assert.Equal(100, fx.Plugin.GetConnected(daily, 0).Length);
+            Assert.Equal(new[] { "http://example.com/0" }, fx.Plugin.GetConnected(daily, 1).Select(p => p.Uri).ToArray());
+            Artifact[] first = fx.Plugin.GetConnected(daily, 0); // asked again, with all 101 loaded
+            Assert.Equal(100, first.Length);
+            Assert.Equal("http://example.com/100", first[0].Uri);
+            Assert.Equal("http://example.com/1", first[99].Uri);
+            g.Dispose();
+        }
+
+        [Fact]
+        public void AnAddTheServiceFailsIsReportedAndNotShownAsDone()
+        {
+            DP.ChangeCredential("alice", "secret");
+            Artifact root;
+            ProjectGraph g = OpenGraph(out root);
+            string address = DeliciousSettings.Default.ServiceAddress;
+            DeliciousSettings.Default.ServiceAddress = address + "x"; // .../xposts/add: the service answers 404 Not Found
+            try
+            {
+                Assert.Throws<BackendException>(() => ((ArtifactCreator) fx.Plugin).Create("Page C", ArtifactType.ForName(ArtifactTypes.WebPage), "http://example.com/c", null, null,
+                    new Dictionary<string, object> { { "Tags", "notes" }, { "Description", "" } }));
+            }
+            finally
+            {
+                DeliciousSettings.Default.ServiceAddress = address;
+            }
+            Assert.DoesNotContain(fx.Server.PostsOf("alice"), p => p.Url == "http://example.com/c");
             g.Dispose();
         }
     }

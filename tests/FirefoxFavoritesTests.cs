@@ -188,6 +188,9 @@ namespace Evderen.PExplorer.Tests
             DataTable read = new DataTable();
             FavoritesParser.InitTable(read);
             FavoritesParser.Parse(fx.BookmarksFile, read);
+            // a folder name, title and link with characters that HTML marks up
+            FavoritesParser.AddRow(read, "", "folder", "R&D <lab>", "", "pex://FirefoxBookmarks/R&D <lab>");
+            FavoritesParser.AddRow(read, "http://q.example.com/?a=1&b=\"2\"", "url", "Q&A <today>", "", "pex://FirefoxBookmarks/R&D <lab>/http://q.example.com/?a=1&b=\"2\"");
             string saved = Path.Combine(fx.Folder, "saved.html");
             FavoritesParser.Save(read, "pex://FirefoxBookmarks", saved);
             DataTable reread = new DataTable();
@@ -197,8 +200,22 @@ namespace Evderen.PExplorer.Tests
             Func<DataTable, string[]> rows = t => t.Rows.Cast<DataRow>()
                 .Select(r => string.Join("|", r["Type"], r["Title"], r["Link"], r["Path"], r["Type"].ToString() == "url" ? r["Des"] : ""))
                 .OrderBy(x => x).ToArray();
-            Assert.Equal(6, read.Rows.Count);
+            Assert.Equal(8, read.Rows.Count);
             Assert.Equal(rows(read), rows(reread));
+        }
+
+        [Fact]
+        public void AFileDeclaringItsCharsetInLowerCaseReadsAsPlainText()
+        {
+            string lower = Path.Combine(fx.Folder, "lower.html");
+            File.WriteAllText(lower, FirefoxFavoritesFixture.Sample.Replace("charset=UTF-8", "charset=utf-8"));
+            DataTable read = new DataTable();
+            FavoritesParser.InitTable(read);
+            FavoritesParser.Parse(lower, read);
+
+            Assert.Equal(new[] { "Bookmarks Toolbar", "Toolbar link", "News", "World news", "Weather", "Top level" },
+                read.Rows.Cast<DataRow>().Select(r => r["Title"].ToString()).ToArray());
+            Assert.Equal("Every morning & night", read.Rows.Cast<DataRow>().Single(r => r["Title"].ToString() == "World news")["Des"]);
         }
     }
 }

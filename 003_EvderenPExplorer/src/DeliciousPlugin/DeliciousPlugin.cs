@@ -447,6 +447,7 @@ namespace Evderen.PExplorer.DeliciousPlugin
 			catch (BackendException ex)
 			{
 				Logging.Error(ex, "Failed to add bookmark");
+				throw;
 			}
 			catch (SomethingWentWrongException e)
 			{

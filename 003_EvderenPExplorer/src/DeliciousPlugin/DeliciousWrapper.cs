@@ -317,9 +317,9 @@ namespace Evderen.PExplorer.DeliciousPlugin
             {   // 100 is number of recent posts to load at one time
                 int localCount = _tagPosts.GetPostCollection(tag).Count;
                 if ((localCount < 100 && localCount == remoteCount) || localCount >= 100)
-                {   // if the posts have been not loaded, then 
-                    // we fetch all post of the tag from remote
-                    return GetPosts(tag);
+                {   // the posts within the range have been loaded (or the tag has none yet),
+                    // so we give them from the posts of the tag
+                    return GetPosts(tag).Skip(countFrom).Take(countTo - countFrom).ToArray();
                 }
             }
 

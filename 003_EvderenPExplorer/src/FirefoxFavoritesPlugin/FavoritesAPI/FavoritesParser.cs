@@ -179,7 +179,7 @@ namespace Evderen.PExplorer.FirefoxFavoritesPlugin.FavoritesAPI
                                 title = utfDecode(title);
                             }
 
-                            String url = GetURLFromHref(StrLine); //bookmark url
+                            String url = htmlEnt(GetURLFromHref(StrLine)); //bookmark url
 
                             StrLine = reader.ReadLine();
                             StrLine = StrLine.Replace("\t", "").Trim();
@@ -214,9 +214,8 @@ namespace Evderen.PExplorer.FirefoxFavoritesPlugin.FavoritesAPI
                             containers.Pop();
                         }
                         else if (First(StrLine, "<META HTTP-EQUIV".Length).ToLower() == "<meta http-equiv")
-                        {
-                            if (StrLine.IndexOf("charset=utf-8") != -1)
-                                IsUtf8 = true;
+                        {   // a charset of utf-8 is the one the reader reads: titles and descriptions
+                            // stay plain text, they are not Base64-coded
                         }
                     }
                 }
@@ -289,11 +288,11 @@ namespace Evderen.PExplorer.FirefoxFavoritesPlugin.FavoritesAPI
             sw.Write(tabs);
             if (row["Type"].ToString() == "PTF")
             {
-                sw.WriteLine(@"<DT><H3 PERSONAL_TOOLBAR_FOLDER=""true"">" + row["Title"] + "</H3>");
+                sw.WriteLine(@"<DT><H3 PERSONAL_TOOLBAR_FOLDER=""true"">" + HttpUtility.HtmlEncode(row["Title"].ToString()) + "</H3>");
             }
             else
             {
-                sw.WriteLine(@"<DT><H3>" + row["Title"] + "</H3>");                
+                sw.WriteLine(@"<DT><H3>" + HttpUtility.HtmlEncode(row["Title"].ToString()) + "</H3>");                
             }
             
             WriteBookmarks(dt, row["Path"].ToString(), sw, tabs);
@@ -302,7 +301,7 @@ namespace Evderen.PExplorer.FirefoxFavoritesPlugin.FavoritesAPI
         private static void WriteBookmark(DataTable dt, DataRow row, StreamWriter sw, string tabs)
         {
             sw.Write(tabs);
-            sw.WriteLine(string.Format(@"<DT><A HREF=""{0}"">{1}</A>", row["Link"], row["Title"]));
+            sw.WriteLine(string.Format(@"<DT><A HREF=""{0}"">{1}</A>", HttpUtility.HtmlEncode(row["Link"].ToString()), HttpUtility.HtmlEncode(row["Title"].ToString())));
             if (row["Des"].ToString() != "")
                 sw.WriteLine("<DD>" + HttpUtility.HtmlEncode(row["Des"].ToString()));
         }

@@ -41,7 +41,7 @@ namespace Evderen.PExplorer.IEFavoritesPlugin.FavoritesAPI
 
             if (fileName.Length >= _maxFileNameLength) //Check if the path is too long; cut if necessary.
             {
-                fileName = fileName.Substring(0, _maxFileNameLength - 1);
+                fileName = fileName.Substring(0, _maxFileNameLength - 1 - ".url".Length) + ".url";
             }
 
             File.CreateText(fileName).Close(); //Create the IE-URL.
@@ -144,7 +144,8 @@ namespace Evderen.PExplorer.IEFavoritesPlugin.FavoritesAPI
                 var propSection = iniFile.Sections[DescriptionSectionName];
                 if (propSection.ContainsKey(_descriptionKey))
                 {
-                    return propSection[_descriptionKey].Replace(_descriptionPrefix, "");
+                    string value = propSection[_descriptionKey];
+                    return value.StartsWith(_descriptionPrefix, StringComparison.Ordinal) ? value.Substring(_descriptionPrefix.Length) : value;
                 }
             }
             return "";
