@@ -1,6 +1,6 @@
 /*
- * The Netscape bookmark file header FavoritesParser.Save writes before the bookmark list. The
- * charset is in upper case: Parse takes a lower-case "charset=utf-8" for Base64-coded titles.
+ * The Netscape bookmark file header FavoritesParser.Save writes before the bookmark list, which
+ * declares the UTF-8 the file is written and read in.
  */
 using System;
 
