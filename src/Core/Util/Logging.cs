@@ -25,18 +25,18 @@ namespace Evderen.PExplorer.Core.Util
 		{
 			// The configuration path is the assembly's full path with .log4net appended, so
 			// Tool.exe becomes Tool.exe.log4net; if that file is missing, Load throws.
-			string text = Assembly.GetCallingAssembly().Location + ".log4net";
+			string configPath = Assembly.GetCallingAssembly().Location + ".log4net";
 			XmlDocument xmlDocument = new XmlDocument();
-			xmlDocument.Load(text);
+			xmlDocument.Load(configPath);
 			foreach (XmlElement xmlElement in xmlDocument.GetElementsByTagName("file"))
 			{
 				if (xmlElement.HasAttribute("value"))
 				{
-					string text2 = xmlElement.GetAttribute("value");
+					string logFile = xmlElement.GetAttribute("value");
 					// Only the file name is kept: a value of C:\old\app.log becomes app.log inside
 					// the logs folder under the application data path.
-					text2 = Path.Combine(Path.Combine(FileUtility.GetAppdataPath(), "logs"), Path.GetFileName(text2));
-					xmlElement.SetAttribute("value", text2);
+					logFile = Path.Combine(Path.Combine(FileUtility.GetAppdataPath(), "logs"), Path.GetFileName(logFile));
+					xmlElement.SetAttribute("value", logFile);
 				}
 			}
 			// log4net is configured from the edited in-memory document, so the file on disk keeps
