@@ -160,12 +160,12 @@ namespace Evderen.PExplorer.Core.Impl {
 
             GraphPath pathToParent = new GraphPath(GraphPath.GetPath(after, this));
 
-            List<Artifact> toDelete = pluginRoots.FindAll(x => x.Equals(item) && GraphPath.PathIs(pathToParent, x.Parent, this));
+            List<Artifact> duplicates = pluginRoots.FindAll(x => x.Equals(item) && GraphPath.PathIs(pathToParent, x.Parent, this));
 
             //do not join with connected children as i cannot code that for now
             item.Parent = after;
 
-            if (toDelete.Count > 0)
+            if (duplicates.Count > 0)
                 return;
 
             if (FromHead) {
