@@ -184,7 +184,7 @@ namespace Evderen.PExplorer.Core.Impl {
 
     bool ICollection<Artifact>.Contains(Artifact item) {
       foreach (IArtifactEnumerable wrapper in wrappers) {
-        if (((ICollection<Artifact>) wrapper).Contains(item)) {
+        if (wrapper.Contains(item)) {
           return true;
         }
       }
@@ -209,7 +209,7 @@ namespace Evderen.PExplorer.Core.Impl {
       get {
         int count = 0;
         foreach (IArtifactEnumerable wrapper in wrappers) {
-          count += ((ICollection<Artifact>) wrapper).Count;
+          count += wrapper.Count;
         }
         return count;
       }

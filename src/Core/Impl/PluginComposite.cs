@@ -214,7 +214,7 @@ namespace Evderen.PExplorer.Core.Impl {
                 if (!p.AppliesTo(item))
                     continue;
                 if (p is IProjectGraph)
-                    ((p as IProjectGraph)).Refresh(item, kind, depth, synchronous);
+                    (p as IProjectGraph).Refresh(item, kind, depth, synchronous);
             }
         }
 

@@ -129,7 +129,7 @@ namespace Evderen.PExplorer.Core.Impl {
     }
 
     AttributeType[] AttributeProvider.GetAttributes() {
-      return ((AttributeProvider) Provider).GetAttributes();
+      return Provider.GetAttributes();
     }
 
     object AttributeProvider.GetAttributeValue(Element item, AttributeType attributeType) {
@@ -141,7 +141,7 @@ namespace Evderen.PExplorer.Core.Impl {
     }
 
     List<AttributeValue> AttributeProvider.GetAttributes(Element item) {
-      return ((AttributeProvider) Provider).GetAttributes(item);
+      return Provider.GetAttributes(item);
     }
 
     bool AttributeProvider.IsReadOnly(Element item, AttributeType attributeType) {

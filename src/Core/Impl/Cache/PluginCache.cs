@@ -281,7 +281,7 @@ namespace Evderen.PExplorer.Core.Impl.Cache
                 return ElementUpdateKind.None;
             }
             cacheItem.attributesState = ArtifactCache.ElementState.Fetching;
-            AttributeType[] attributes = ((AttributeProvider) wrapped).GetAttributes();
+            AttributeType[] attributes = wrapped.GetAttributes();
             foreach (AttributeType attr in attributes)
             {
                 object tmp = wrapped.GetAttributeValue(item, attr);
@@ -488,12 +488,12 @@ namespace Evderen.PExplorer.Core.Impl.Cache
 
         AttributeType[] AttributeProvider.GetAttributes()
         {
-            return ((AttributeProvider) wrapped).GetAttributes();
+            return wrapped.GetAttributes();
         }
 
         private bool AttributeIsInBackends(AttributeType attributeType)
         {
-            AttributeType[] backendAttributes = ((AttributeProvider) wrapped).GetAttributes();
+            AttributeType[] backendAttributes = wrapped.GetAttributes();
             if ( backendAttributes==null )
                 return false;
             bool isInBackend = Array.Exists(backendAttributes, x => x.Equals(attributeType));
