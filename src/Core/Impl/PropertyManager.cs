@@ -10,21 +10,21 @@ namespace Evderen.PExplorer.Core.Impl
     {
         public void LoadProperties<T>(ICollection<T> interfaces)
         {
-            foreach (T kvp in interfaces)
+            foreach (T item in interfaces)
             {
-                if (kvp is IPropertyProvider)
+                if (item is IPropertyProvider)
                 {
-                    var provider = kvp as IPropertyProvider;
-                    var rels = provider.GetProperties();
-                    if (rels != null && rels.Length > 0)
+                    var provider = item as IPropertyProvider;
+                    var props = provider.GetProperties();
+                    if (props != null && props.Length > 0)
                     {
-                        foreach (var rel in rels)
+                        foreach (var prop in props)
                         {
-                            if (properties.ContainsKey(rel.Name))
+                            if (properties.ContainsKey(prop.Name))
                             {
-                                Logging.Warning("Trying to add two properties with same name: " + rel.Name);
+                                Logging.Warning("Trying to add two properties with same name: " + prop.Name);
                             }
-                            properties[rel.Name] = rel;
+                            properties[prop.Name] = prop;
                         }
                     }
                 }
