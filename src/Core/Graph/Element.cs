@@ -38,13 +38,11 @@ namespace Evderen.PExplorer.Core.Graph {
                         return AttributeValue.Empty;
                     }
                     lock (this) {
-                        AttributeValue item = attributeListNoGraph.Find(x => x.Type == attrType);
-                        return item;
+                        return attributeListNoGraph.Find(x => x.Type == attrType);
                     }
                 }
                 object val = this.Graph.GetAttributeValue(this, attrType);
-                AttributeValue av = new AttributeValue(attrType, val);
-                return av;
+                return new AttributeValue(attrType, val);
             }
             set {
                 if (this.Graph == null) {

@@ -30,8 +30,7 @@ namespace Evderen.PExplorer.Core.Impl.Cache {
             get {
                 if (attributeList == null)
                     return AttributeValue.Empty;
-                AttributeValue av = attributeList.Find(x => x.Type == attrType);
-                return av;
+                return attributeList.Find(x => x.Type == attrType);
             }
             set {
                 if (attributeList == null)

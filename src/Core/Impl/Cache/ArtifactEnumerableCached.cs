@@ -30,7 +30,7 @@ namespace Evderen.PExplorer.Core.Impl.Cache
         private object GetArtifactByIndex(object param)
         {
             int index = (int) param;
-            Artifact res = wrapped.GetArtifact(index);
+            wrapped.GetArtifact(index);
             return ElementUpdateKind.Connections;
         }
 

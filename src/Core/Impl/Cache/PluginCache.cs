@@ -101,8 +101,7 @@ namespace Evderen.PExplorer.Core.Impl.Cache
         Artifact IProjectGraph.FindArtifact(string url, string type)
         {
             var a = new Artifact(type, "dummy", url);
-            var artifactCacheItem = artifactCache.TryGetArtifact(a) as Artifact;
-            return artifactCacheItem;
+            return artifactCache.TryGetArtifact(a) as Artifact;
         }
 
         public void Join()
@@ -393,9 +392,8 @@ namespace Evderen.PExplorer.Core.Impl.Cache
         Artifact ArtifactCreator.Create(string newName, ArtifactType type, string uri, Artifact after, RelationType conectionType,
                                         Dictionary<string, object> attributes)
         {
-            Artifact newArtifact = wrapped.Create(newName, type, uri, after, conectionType,
+            return wrapped.Create(newName, type, uri, after, conectionType,
                                                                attributes);
-            return newArtifact;
         }
 
         Artifact IProjectGraph.Root
@@ -496,8 +494,7 @@ namespace Evderen.PExplorer.Core.Impl.Cache
             AttributeType[] backendAttributes = wrapped.GetAttributes();
             if ( backendAttributes==null )
                 return false;
-            bool isInBackend = Array.Exists(backendAttributes, x => x.Equals(attributeType));
-            return isInBackend;
+            return Array.Exists(backendAttributes, x => x.Equals(attributeType));
         }
         object AttributeProvider.GetAttributeValue(Element item, AttributeType attributeType)
         {
