@@ -90,8 +90,8 @@ namespace Evderen.PExplorer.HTMLParser
                         goto continue_l;
                 try
                 {
-                    Uri name = new Uri(defaultUri, l);                    
-                    l = name.AbsoluteUri;
+                    Uri linkUri = new Uri(defaultUri, l);                    
+                    l = linkUri.AbsoluteUri;
                     // The list keeps the order in which targets are first seen, and later
                     // duplicates of the same absolute URI are dropped.
                     if (!resultLinks.Contains(l)) { resultLinks.Add(l); }
@@ -357,16 +357,16 @@ namespace Evderen.PExplorer.HTMLParser
         private static String EncodedHtmlCharToChar(Match match) 
         {
             String matchStr = match.ToString();
-            int hexOffset = 2;
+            int digitsStart = 2;
             NumberStyles numStyle = NumberStyles.Integer;
             // The 'x' after "&#" switches to hex parsing and moves the start of the digits from
             // index 2 to index 3.
-            if (Char.ToUpper(matchStr[2]) == 'X') { numStyle = NumberStyles.HexNumber; hexOffset = 3;}
-            String wclCode = matchStr.Substring(hexOffset, matchStr.Length-hexOffset-1);
+            if (Char.ToUpper(matchStr[2]) == 'X') { numStyle = NumberStyles.HexNumber; digitsStart = 3;}
+            String digits = matchStr.Substring(digitsStart, matchStr.Length-digitsStart-1);
             int intGlyph = 0;
             // If the digits do not parse, for example hex letters without the 'x', or name a
             // surrogate, which is no character by itself, the reference is returned unchanged.
-            if (!Int32.TryParse(wclCode, numStyle, null, out intGlyph) || (intGlyph >= 0xD800 && intGlyph <= 0xDFFF)) { return matchStr; }
+            if (!Int32.TryParse(digits, numStyle, null, out intGlyph) || (intGlyph >= 0xD800 && intGlyph <= 0xDFFF)) { return matchStr; }
             String realChar = Char.ConvertFromUtf32(intGlyph); 
             return realChar;
         }
