@@ -367,8 +367,7 @@ namespace Evderen.PExplorer.HTMLParser
             // If the digits do not parse, for example hex letters without the 'x', or name a
             // surrogate, which is no character by itself, the reference is returned unchanged.
             if (!Int32.TryParse(digits, numStyle, null, out intGlyph) || (intGlyph >= 0xD800 && intGlyph <= 0xDFFF)) { return matchStr; }
-            String realChar = Char.ConvertFromUtf32(intGlyph); 
-            return realChar;
+            return Char.ConvertFromUtf32(intGlyph);
         }
 
         private static String ConvertEscapedUnicodeSymbols(String source)
@@ -641,8 +640,7 @@ namespace Evderen.PExplorer.HTMLParser
             // decoding, with flush set so no trailing bytes stay in the decoder.
             char[] htmlChars = new char[htmlCharset.GetDecoder().GetCharCount(content, 0, content.Length, true)];
             htmlCharset.GetDecoder().GetChars(content, 0, content.Length, htmlChars, 0, true);
-            String answer = new String(htmlChars);
-            return answer;
+            return new String(htmlChars);
         }
 
         /// <summary>
@@ -662,16 +660,14 @@ namespace Evderen.PExplorer.HTMLParser
             Match xmlEncodingMatch = Regex.Match(docBegin, @"<\?xml\s*(version\s*=\s*"".*?"")?\s*encoding=""(.*?)""\?>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (xmlEncodingMatch.Success) 
             {
-                String answer = xmlEncodingMatch.Groups[2].Captures[0].Value;
-                return answer;
+                return xmlEncodingMatch.Groups[2].Captures[0].Value;
             } 
             // Matches only http-equiv written before content, with double quotes around the
             // content value and "text/html;" before the charset.
             xmlEncodingMatch = Regex.Match(docBegin, @"<meta\s+?http-equiv\s*?=\s*?""?Content-Type""?\s+content\s*?=\s*?""text/html;\s+?charset=\s*?(.*?)""", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (xmlEncodingMatch.Success)
             {
-                String answer = xmlEncodingMatch.Groups[1].Captures[0].Value;
-                return answer;
+                return xmlEncodingMatch.Groups[1].Captures[0].Value;
             }
             // With no declaration found, it falls back to the system's default ANSI code page
             // name.

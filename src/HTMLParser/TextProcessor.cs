@@ -112,9 +112,7 @@ namespace Evderen.PExplorer.HTMLParser {
         }
 
         static public string UrlClean(string input) {
-            string result = RegexUrl.Replace(input, "");
-
-            return result;
+            return RegexUrl.Replace(input, "");
         }
     }
 }
