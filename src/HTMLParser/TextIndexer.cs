@@ -77,17 +77,12 @@ namespace Evderen.PExplorer.HTMLParser {
                             bool inc = false;
 
                             for (int j = 0, last_words = phrases[i].Value.Count; j < last_words; j++) {
-                                var sec = phrases[i];
-                                var pair = sec.Value[j];
+                                var pair = phrases[i].Value[j];
                                 if (pair.Key == str) {
-                                    var sec2 = phrases[i];
-                                    var pair2 = sec2.Value[j];
-                                    int value = checked(pair2.Value + 1);
-                                    var sec3 = phrases[i];
-                                    sec3.Value.RemoveRange(j, 1);
+                                    int value = checked(pair.Value + 1);
+                                    phrases[i].Value.RemoveRange(j, 1);
                                     var mypair = new KeyValuePair<string, int>(str, value);
-                                    var sec5 = phrases[i];
-                                    sec5.Value.Add(mypair);
+                                    phrases[i].Value.Add(mypair);
                                     inc = true;
                                     break;
                                 }
