@@ -41,23 +41,23 @@ namespace Evderen.PExplorer.HTMLParser {
         }
 
         static public IEnumerable<WordIndexDate> CreateIndexList(string text, DateTime date) {
-            var dict = TextProcessor.ProcessText(text);
+            var terms = TextProcessor.ProcessText(text);
 
-            var words = new Dictionary<string, WordIndex>(dict.Count);
+            var words = new Dictionary<string, WordIndex>(terms.Count);
             var forms = new Dictionary<string, WordFormCounter>();
             var phrases = new List<KeyValuePair<string, List<KeyValuePair<string, int>>>>();
 
             if (enabledPhrases) {
-                foreach (string str in dict) {
+                foreach (string str in terms) {
                     var arr = str.Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                     string key = "";
 
                     for (int j = 0, len = Math.Min(arr.Length, MaxWordsInPhraseLimiter); j < len; j++) {
-                        string strr = arr[j];
+                        string word = arr[j];
 
-                        int index = WordFormDictionary.GetWordId(strr);
+                        int index = WordFormDictionary.GetWordId(word);
                         if (index == -1) {
-                            key += strr;
+                            key += word;
                         }
                         else {
                             WordForm wordForm = WordFormDictionary.GetWordFormByWordId(index);
@@ -105,7 +105,7 @@ namespace Evderen.PExplorer.HTMLParser {
                 }
             }
             else if (enabledTags) {
-                foreach (string str in dict) {
+                foreach (string str in terms) {
                     {
                         int index = WordFormDictionary.GetWordId(str);
                         if (index == -1) {
