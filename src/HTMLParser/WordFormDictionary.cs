@@ -153,8 +153,8 @@ namespace Evderen.PExplorer.HTMLParser {
             
             _formsLookupTable = new List<WordForm>();
 
-            string text = Evderen.PExplorer.Core.HTMLParser.HTMLParcerResources.LemmasDictionary;
-            StringReader sr = new StringReader(text);
+            string lemmas = Evderen.PExplorer.Core.HTMLParser.HTMLParcerResources.LemmasDictionary;
+            StringReader sr = new StringReader(lemmas);
             char[] splitChar = { ' ' };
             while (true) {
                 string line = sr.ReadLine();
