@@ -29,16 +29,14 @@ namespace Evderen.PExplorer.Controls.Util
         {
             MemoryStream ms = new MemoryStream();
             bmp.Save( ms, format );
-            BitmapFrame frame = BitmapFrame.Create( ms );
-            return frame;
+            return BitmapFrame.Create( ms );
         }
 
         public static ImageSource GetImageSourceIcon( Icon ico )
         {
             MemoryStream ms = new MemoryStream();
             ico.Save( ms );
-            BitmapFrame frame = BitmapFrame.Create( ms );
-            return frame;
+            return BitmapFrame.Create( ms );
         }
 
         #endregion
