@@ -78,20 +78,20 @@ namespace Evderen.PExplorer.Core.Graph
             return name;
         }
 
-        public override bool Equals(object o)
+        public override bool Equals(object obj)
         {
-            if (o == null)
+            if (obj == null)
                 return false;
-            if (o == this)
+            if (obj == this)
                 return true;
-            AttributeType type = o as AttributeType;
-            if (type == null)
+            AttributeType other = obj as AttributeType;
+            if (other == null)
                 return false;
-            return type.canEdit == canEdit &&
-                   type.canRemove == canRemove &&
-                   type.dataType.Equals(dataType) &&
-                   type.name.Equals(name) &&
-                   type.isVisibleInUI == isVisibleInUI;
+            return other.canEdit == canEdit &&
+                   other.canRemove == canRemove &&
+                   other.dataType.Equals(dataType) &&
+                   other.name.Equals(name) &&
+                   other.isVisibleInUI == isVisibleInUI;
         }
 
         public override int GetHashCode ()
