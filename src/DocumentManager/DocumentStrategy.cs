@@ -216,9 +216,9 @@ namespace Evderen.PExplorer.DocumentManager
             string tmp = System.IO.Path.Combine( System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() );
             tmp = System.IO.Path.ChangeExtension( tmp, extension );
             System.IO.File.WriteAllText( tmp, "dummy" );
-            var dummyDoc = Icon.ExtractAssociatedIcon( tmp );
+            var icon = Icon.ExtractAssociatedIcon( tmp );
             System.IO.File.Delete( tmp );
-            return dummyDoc;
+            return icon;
         }
 
         protected static void RegisterIcon( string name, Icon icon )
