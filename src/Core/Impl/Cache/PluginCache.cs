@@ -145,10 +145,10 @@ namespace Evderen.PExplorer.Core.Impl.Cache
             object resultObj = ResolveMultipleCallback(FetchRecursive, param);
             if (resultObj != null)
                 return (ElementUpdateKind) resultObj;
-            var ret = param as ArtifactAndDepth;
-            if (ret == null)
+            var request = param as ArtifactAndDepth;
+            if (request == null)
                 return ElementUpdateKind.None;
-            var item = ret.item as Artifact;
+            var item = request.item as Artifact;
             if (item == null)
                 return ElementUpdateKind.None;
 
@@ -158,27 +158,27 @@ namespace Evderen.PExplorer.Core.Impl.Cache
             ElementUpdateKind updateKind = ElementUpdateKind.None;
 
 
-            if ((ret.kind & ElementUpdateKind.Attributes) != 0)
+            if ((request.kind & ElementUpdateKind.Attributes) != 0)
             {
                 var accomplishedKind = (ElementUpdateKind) FetchAttributes(item);
 
                 updateKind |= accomplishedKind;
             }
 
-            if ((ret.kind & ElementUpdateKind.Connections) != 0 || ret.depth > 0)
+            if ((request.kind & ElementUpdateKind.Connections) != 0 || request.depth > 0)
             {
                 var accomplishedKind = (ElementUpdateKind) FetchConnections(item);
 
                 updateKind |= accomplishedKind;
             }
 
-            if (ret.depth > 0 && cacheItem.children != null)
+            if (request.depth > 0 && cacheItem.children != null)
             {
                 var accomplishedKind = ElementUpdateKind.None;
                 try
                 {
                     accomplishedKind = (ElementUpdateKind) FetchRecursive(
-                        new ArtifactAndDepth(cacheItem.children, ret.depth - 1, ret.kind));
+                        new ArtifactAndDepth(cacheItem.children, request.depth - 1, request.kind));
 
                     updateKind |= accomplishedKind;
                     AfterPoolFetch(false, cacheItem.children, accomplishedKind, null);
@@ -283,9 +283,9 @@ namespace Evderen.PExplorer.Core.Impl.Cache
             AttributeType[] attributes = wrapped.GetAttributes();
             foreach (AttributeType attr in attributes)
             {
-                object tmp = wrapped.GetAttributeValue(item, attr);
-                if (tmp != null)
-                    cacheItem[attr] = new AttributeValue(attr, tmp);
+                object value = wrapped.GetAttributeValue(item, attr);
+                if (value != null)
+                    cacheItem[attr] = new AttributeValue(attr, value);
             }
             cacheItem.attributesState = ArtifactCache.ElementState.Ready;
             Logging.Debug("FetchAttributes done:" + item);
