@@ -79,8 +79,7 @@ namespace Evderen.PExplorer.DeliciousPlugin.DeliciousAPI
                         {
                             var deserial = new XmlSerializer(typeof(T));
                             var readerSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null };
-                            T tmpResularResultSet = (T)deserial.Deserialize(XmlReader.Create(new StringReader(resultsXml), readerSettings));
-                            return tmpResularResultSet;
+                            return (T)deserial.Deserialize(XmlReader.Create(new StringReader(resultsXml), readerSettings));
                         }
                         catch (InvalidOperationException ex)
                         {

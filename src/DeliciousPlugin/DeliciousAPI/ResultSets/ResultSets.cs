@@ -96,8 +96,7 @@ namespace Evderen.PExplorer.DeliciousPlugin.DeliciousAPI.ResultSets
         public ResultType Result
         {
             get { 
-                ResultType res = StringToResultType(code.result);
-                return res;
+                return StringToResultType(code.result);
             }            
         }
         static ResultType StringToResultType(String str)
