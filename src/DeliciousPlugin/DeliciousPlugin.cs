@@ -331,8 +331,8 @@ namespace Evderen.PExplorer.DeliciousPlugin
 
 		private bool IsServiceUnavailable()
 		{
-			AttributeValue sauav = DeliciousRoot[serviceUnavailableAttribute];
-			if (sauav.Value != null && (bool) sauav.Value)
+			AttributeValue serviceUnavailable = DeliciousRoot[serviceUnavailableAttribute];
+			if (serviceUnavailable.Value != null && (bool) serviceUnavailable.Value)
 			{
 				return true;
 			}
