@@ -198,7 +198,7 @@ namespace Evderen.PExplorer.DesktopSearchPlugin {
         int ArtifactProviderNaturalPaged.PageSize
         {
             get {
-                return 100;
+                return SearchWrapper.PageSize;
             }
         }
 
