@@ -132,9 +132,7 @@ namespace Evderen.PExplorer.DesktopSearchPlugin {
             Artifact[] result = new Artifact[searchItems.Count];
 
             for (int ii = 0; ii < searchItems.Count; ii++) {
-                SearchItem search = searchItems[ii];
-                Artifact searchItem = DesktopArtifactFactory.ToArtifact(search);
-                result[ii] = searchItem;
+                result[ii] = DesktopArtifactFactory.ToArtifact(searchItems[ii]);
             }
 
             return result;
@@ -232,8 +230,7 @@ namespace Evderen.PExplorer.DesktopSearchPlugin {
                 throw new NotSupportedException("Only searches should be created manually, all other types will be returned from GetConnected");
             }
             newName = Regex.Replace(newName, @"\s{2,}", " ").Trim();
-            Artifact newSearch = new Artifact(type.Name, newName, DesktopArtifactFactory.MakeSearchUri(newName));
-            return newSearch;
+            return new Artifact(type.Name, newName, DesktopArtifactFactory.MakeSearchUri(newName));
         }
 
         public ArtifactType[] GetArtifactTypes()

@@ -192,8 +192,7 @@ namespace Evderen.PExplorer.DesktopSearchPlugin.WDSWrapper
             string author = GetAuthor(item);
             if (!string.IsNullOrEmpty(author))
             {
-                var artifact = CreateSameAuthor(author);
-                return artifact;
+                return CreateSameAuthor(author);
             }
             else
             {
@@ -203,9 +202,8 @@ namespace Evderen.PExplorer.DesktopSearchPlugin.WDSWrapper
 
         internal static Artifact CreateSameAuthor(string author)
         {
-            var artifact = new Artifact("EVDEREN::P-Navigator::Desktop::Search::SameAuthor",
-                                        GetSameAuthorName(author), GetSameAuthorUri(author));
-            return artifact;
+            return new Artifact("EVDEREN::P-Navigator::Desktop::Search::SameAuthor",
+                                GetSameAuthorName(author), GetSameAuthorUri(author));
         }
 
         internal static string GetSameAuthorQuery(string author)
@@ -238,15 +236,13 @@ namespace Evderen.PExplorer.DesktopSearchPlugin.WDSWrapper
         {
             string path = item.Uri;
             var fi = new FileInfo(path);
-            string d = fi.DirectoryName;
-            return d;
+            return fi.DirectoryName;
         }
 
         internal static Artifact CreateSameFolder(string folder)
         {
-            var artifact = new Artifact("EVDEREN::P-Navigator::Desktop::Search::SameFolder",
-                                         GetSameFolderName(folder), GetSameFolderUri(folder));
-            return artifact;
+            return new Artifact("EVDEREN::P-Navigator::Desktop::Search::SameFolder",
+                                GetSameFolderName(folder), GetSameFolderUri(folder));
         }
 
         internal static string GetSameFolderQuery(string folder)
@@ -294,17 +290,15 @@ namespace Evderen.PExplorer.DesktopSearchPlugin.WDSWrapper
             if(item[DateUpdatedAttributeType].Value != null)
             {
                 var d = (DateTime) item[DateUpdatedAttributeType].Value;
-                var s = d.ToShortDateString();
-                return s;
+                return d.ToShortDateString();
             }
             return "";
         }
 
         internal static Artifact CreateSameDate(string date)
         {
-            var artifact = new Artifact("EVDEREN::P-Navigator::Desktop::Search::SameDate",
-                                        GetSameDateName(date), GetSameDateUri(date));
-            return artifact;
+            return new Artifact("EVDEREN::P-Navigator::Desktop::Search::SameDate",
+                                GetSameDateName(date), GetSameDateUri(date));
         }
 
         internal static string GetSameDateQuery(string date)
@@ -387,10 +381,8 @@ namespace Evderen.PExplorer.DesktopSearchPlugin.WDSWrapper
             string plainText = di.plainText;
             string html = di.htmlWithLinks;
 
-            var ptav = new AttributeValue(PlainTextAttributeType, plainText);
-            item[PlainTextAttributeType] = ptav;
-            var htmlav = new AttributeValue(HtmlAttributeType, html);
-            item[HtmlAttributeType] = htmlav;
+            item[PlainTextAttributeType] = new AttributeValue(PlainTextAttributeType, plainText);
+            item[HtmlAttributeType] = new AttributeValue(HtmlAttributeType, html);
 
             // An artifact that is not yet in a graph gets the new attributes without any
             // notification.
@@ -412,8 +404,7 @@ namespace Evderen.PExplorer.DesktopSearchPlugin.WDSWrapper
         {
             if (item[AuthorAttributeType].Value != null)
             {
-                string a = item[AuthorAttributeType].Value.ToString();
-                return a;
+                return item[AuthorAttributeType].Value.ToString();
             }
             return "";
         }
