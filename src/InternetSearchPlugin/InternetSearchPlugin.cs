@@ -434,7 +434,7 @@ namespace Evderen.PExplorer.InternetSearchPlugin {
             if (IsSearchFolder(item)) {
                 if (!item[searchResultCountAttribute].Equals(AttributeValue.Empty)) {
                     int totalResults = (int)item[searchResultCountAttribute].Value;
-                    if (totalResults == 0 || totalResults < (page * 100)) {
+                    if (totalResults == 0 || totalResults < (page * YahooSearchService.PageSize)) {
                         return emptyPage;
                     }
                 }
@@ -447,10 +447,10 @@ namespace Evderen.PExplorer.InternetSearchPlugin {
                 int total;
 
                 Artifact[] arts = GetSearchResult(item,searchQuery, page, out total, sites);
-                bool isLast = arts.Length >= total || arts.Length <100;
+                bool isLast = arts.Length >= total || arts.Length <YahooSearchService.PageSize;
                 arts = Array.FindAll(arts, x => x.Uri != item.Uri);
                 if (isLast) {
-                    total = arts.Length + (page * 100);
+                    total = arts.Length + (page * YahooSearchService.PageSize);
                 }
                 item[searchResultCountAttribute] = new AttributeValue(searchResultCountAttribute, total);
                 return arts;
@@ -540,7 +540,7 @@ namespace Evderen.PExplorer.InternetSearchPlugin {
         }
 
         int ArtifactProviderNaturalPaged.PageSize {
-            get { return 100; }
+            get { return YahooSearchService.PageSize; }
         }
 
         int ArtifactProviderNaturalPaged.GetConnectedCount(Artifact item) {
@@ -589,7 +589,7 @@ namespace Evderen.PExplorer.InternetSearchPlugin {
 
             Logging.Info(String.Format("Websearch actual[SE:{1}/{2}]: {0}, sites: {3}", query, siteExplorerQuery, siteExplorerInLink, sitescheck));  
             
-            int start = page * 100 + 1;
+            int start = page * YahooSearchService.PageSize + 1;
 
             ResultSet set = siteExplorerQuery ? YahooSearchService.SiteExplorerSearch(query, start, false) : 
                 siteExplorerInLink ? YahooSearchService.SiteExplorerInLinkSearch(query, start, false, YahooSearchService.YahooOmitInlinks.Subdomain) :
