@@ -328,11 +328,11 @@ namespace Evderen.PExplorer.InternetSearchPlugin {
 
         private static string SaveFileToTemp(string fileName, byte[] bytes) {
             string tempDir = Path.GetTempPath();
-            string loginDir = Path.Combine(tempDir, "P-Navigator" + DateTime.Now.ToString("yyyy-MM-dd"));
-            if (!Directory.Exists(loginDir)) {
-                Directory.CreateDirectory(loginDir);
+            string todayDir = Path.Combine(tempDir, "P-Navigator" + DateTime.Now.ToString("yyyy-MM-dd"));
+            if (!Directory.Exists(todayDir)) {
+                Directory.CreateDirectory(todayDir);
             }
-            tempDir = loginDir + Path.DirectorySeparatorChar;
+            tempDir = todayDir + Path.DirectorySeparatorChar;
             File.WriteAllBytes(tempDir + fileName, bytes);
             return tempDir + fileName;
         }
