@@ -597,8 +597,7 @@ namespace Evderen.PExplorer.InternetSearchPlugin {
 
             Logging.Info(String.Format("Websearch[{1}] results: {0}: {2}", query, page, set.totalResultsReturned));
             total = set.totalResultsAvailable;
-            Artifact[] arts = Array.ConvertAll(set.Result, x => ResultToArtifact(x, parent));
-            return arts;
+            return Array.ConvertAll(set.Result, x => ResultToArtifact(x, parent));
         }
 
         private static string GetIconName(string uri, string type) {
@@ -648,8 +647,7 @@ namespace Evderen.PExplorer.InternetSearchPlugin {
                 throw new NotSupportedException("Create only Searches at this level");
             }
             newName = Regex.Replace(newName, @"\s{2,}", " ").Trim();
-            var result = new Artifact(type.Name, newName, MakeSearchUri(newName));
-            return result;
+            return new Artifact(type.Name, newName, MakeSearchUri(newName));
         }
 
         #endregion
