@@ -18,7 +18,7 @@ namespace Evderen.PExplorer.FirefoxFavoritesPlugin.FavoritesAPI
             var artifact = new Artifact(FirefoxFavoritesPlugin.ArtifactTypeFirefoxFolder.Name, this.Name, this.Path);
             artifact.Graph = parent.Graph;
             artifact[FirefoxFavoritesPlugin.pathAttribute] = new AttributeValue(FirefoxFavoritesPlugin.pathAttribute, this.Path);
-            artifact[FirefoxFavoritesPlugin.isPersonalFolderAttribute] = new AttributeValue(FirefoxFavoritesPlugin.isPersonalFolderAttribute, (Boolean)true);
+            artifact[FirefoxFavoritesPlugin.isPersonalFolderAttribute] = new AttributeValue(FirefoxFavoritesPlugin.isPersonalFolderAttribute, true);
             return artifact;
         }
     }
