@@ -39,7 +39,7 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
         private bool updating;
 
         // Obtain highlight toolbar value
-        private Property _hlp = null;
+        private Property _highlightedProperty = null;
         private readonly List<Artifact> queue = new List<Artifact>();
         private bool loadingNow;
 
@@ -124,16 +124,16 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
             if (userSettings == null) return true;
 
             // Get setting section
-            ConfigurationSection pageExampleSection = userSettings.Sections.Get("Evderen.PExplorer.UI.Properties.Settings");
+            ConfigurationSection settingsSection = userSettings.Sections.Get("Evderen.PExplorer.UI.Properties.Settings");
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.LoadXml(pageExampleSection.SectionInformation.GetRawXml());
-            XmlNodeList names = doc.GetElementsByTagName("setting");
-            foreach (XmlNode curName in names)
+            doc.LoadXml(settingsSection.SectionInformation.GetRawXml());
+            XmlNodeList settingNodes = doc.GetElementsByTagName("setting");
+            foreach (XmlNode setting in settingNodes)
             {
-                XmlElement xmlValue = curName["value"];
-                if (curName.Attributes["name"] != null &&
-                    curName.Attributes["name"].InnerText == "EnableBrowserPreload" &&
+                XmlElement xmlValue = setting["value"];
+                if (setting.Attributes["name"] != null &&
+                    setting.Attributes["name"].InnerText == "EnableBrowserPreload" &&
                     xmlValue != null)
                 {
                     string text = xmlValue.InnerText;
@@ -495,9 +495,9 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
         {
             get
             {
-                if (_hlp == null)
-                    _hlp = MyPlugin.Callback.GetProperty(ToolbarName, PropertyScope.UserMachine);
-                return _hlp;
+                if (_highlightedProperty == null)
+                    _highlightedProperty = MyPlugin.Callback.GetProperty(ToolbarName, PropertyScope.UserMachine);
+                return _highlightedProperty;
             }
         }
 
