@@ -136,8 +136,7 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
                     setting.Attributes["name"].InnerText == "EnableBrowserPreload" &&
                     xmlValue != null)
                 {
-                    string text = xmlValue.InnerText;
-                    return text == "True";
+                    return xmlValue.InnerText == "True";
                 }
             }
             return true;
@@ -201,8 +200,7 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
             Graph.AddNodeFromHead(a, outgoing.MyArtifact);
             Graph.Refresh(outgoing.MyArtifact, ElementUpdateKind.UpdateParent, 0, true);
 
-            TreeArtifact res = MyPlugin.Callback.TreeArtifactRegistry.Create(a, outgoing);
-            return res;
+            return MyPlugin.Callback.TreeArtifactRegistry.Create(a, outgoing);
         }
 
         // Child == navigated to
