@@ -547,7 +547,7 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
             int markIndex = 0;
             int markNext = 0;
             bool insideString = false;
-            string _string = "";
+            string part = "";
             char delimitter = '"';
             bool nextNegative = false;
             List<string> parameters = new List<string>();
@@ -557,23 +557,23 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
                 {
                     if (markStart != 0 || markIndex != 0) // Arguments before the quote
                     {
-                        _string = query.Substring(markNext, markIndex);
+                        part = query.Substring(markNext, markIndex);
                         if (insideString)
                         {
-                            if (_string != "")
+                            if (part != "")
                             {
                                 if (nextNegative) // Negative field inside query
                                 {
-                                    parameters.Add("-" + _string);
+                                    parameters.Add("-" + part);
                                     nextNegative = false;
                                 }
                                 else
-                                    parameters.Add(_string);
+                                    parameters.Add(part);
                             }
                         }
                         else
                         {
-                            string[] parsed = _string.Split(" ".ToCharArray());
+                            string[] parsed = part.Split(" ".ToCharArray());
                             foreach (string n in parsed)
                             {
                                 if (n != "")
@@ -588,7 +588,7 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
                         // Reset
                         markIndex = 0;
                         insideString = !insideString;
-                        _string = "";
+                        part = "";
                     }
                     else // No args before the quote, just import it
                         insideString = true;
@@ -602,20 +602,20 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
             }
 
             // Add next string
-            _string = query.Substring(markNext, markIndex);
+            part = query.Substring(markNext, markIndex);
             if (insideString)
             {
-                if (_string != "")
+                if (part != "")
                 {
                     if (nextNegative) // Negative field inside query
-                        parameters.Add("-" + _string);
+                        parameters.Add("-" + part);
                     else
-                        parameters.Add(_string);
+                        parameters.Add(part);
                 }
             }
             else
             {
-                string[] parsed = _string.Split(" ".ToCharArray());
+                string[] parsed = part.Split(" ".ToCharArray());
                 foreach (string n in parsed)
                     if (n != "") parameters.Add(n);
             }
