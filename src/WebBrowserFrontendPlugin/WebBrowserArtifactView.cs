@@ -39,7 +39,7 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
         private bool updating;
 
         // Obtain highlight toolbar value
-        private Property _hlp = null;
+        private Property _highlightedProperty = null;
         private readonly List<Artifact> queue = new List<Artifact>();
         private bool loadingNow;
 
@@ -124,20 +124,19 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
             if (userSettings == null) return true;
 
             // Get setting section
-            ConfigurationSection pageExampleSection = userSettings.Sections.Get("Evderen.PExplorer.UI.Properties.Settings");
+            ConfigurationSection settingsSection = userSettings.Sections.Get("Evderen.PExplorer.UI.Properties.Settings");
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.LoadXml(pageExampleSection.SectionInformation.GetRawXml());
-            XmlNodeList names = doc.GetElementsByTagName("setting");
-            foreach (XmlNode curName in names)
+            doc.LoadXml(settingsSection.SectionInformation.GetRawXml());
+            XmlNodeList settingNodes = doc.GetElementsByTagName("setting");
+            foreach (XmlNode setting in settingNodes)
             {
-                XmlElement xmlValue = curName["value"];
-                if (curName.Attributes["name"] != null &&
-                    curName.Attributes["name"].InnerText == "EnableBrowserPreload" &&
+                XmlElement xmlValue = setting["value"];
+                if (setting.Attributes["name"] != null &&
+                    setting.Attributes["name"].InnerText == "EnableBrowserPreload" &&
                     xmlValue != null)
                 {
-                    string text = xmlValue.InnerText;
-                    return text == "True";
+                    return xmlValue.InnerText == "True";
                 }
             }
             return true;
@@ -201,8 +200,7 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
             Graph.AddNodeFromHead(a, outgoing.MyArtifact);
             Graph.Refresh(outgoing.MyArtifact, ElementUpdateKind.UpdateParent, 0, true);
 
-            TreeArtifact res = MyPlugin.Callback.TreeArtifactRegistry.Create(a, outgoing);
-            return res;
+            return MyPlugin.Callback.TreeArtifactRegistry.Create(a, outgoing);
         }
 
         // Child == navigated to
@@ -495,9 +493,9 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
         {
             get
             {
-                if (_hlp == null)
-                    _hlp = MyPlugin.Callback.GetProperty(ToolbarName, PropertyScope.UserMachine);
-                return _hlp;
+                if (_highlightedProperty == null)
+                    _highlightedProperty = MyPlugin.Callback.GetProperty(ToolbarName, PropertyScope.UserMachine);
+                return _highlightedProperty;
             }
         }
 
@@ -549,7 +547,7 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
             int markIndex = 0;
             int markNext = 0;
             bool insideString = false;
-            string _string = "";
+            string part = "";
             char delimitter = '"';
             bool nextNegative = false;
             List<string> parameters = new List<string>();
@@ -559,23 +557,23 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
                 {
                     if (markStart != 0 || markIndex != 0) // Arguments before the quote
                     {
-                        _string = query.Substring(markNext, markIndex);
+                        part = query.Substring(markNext, markIndex);
                         if (insideString)
                         {
-                            if (_string != "")
+                            if (part != "")
                             {
                                 if (nextNegative) // Negative field inside query
                                 {
-                                    parameters.Add("-" + _string);
+                                    parameters.Add("-" + part);
                                     nextNegative = false;
                                 }
                                 else
-                                    parameters.Add(_string);
+                                    parameters.Add(part);
                             }
                         }
                         else
                         {
-                            string[] parsed = _string.Split(" ".ToCharArray());
+                            string[] parsed = part.Split(" ".ToCharArray());
                             foreach (string n in parsed)
                             {
                                 if (n != "")
@@ -590,7 +588,7 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
                         // Reset
                         markIndex = 0;
                         insideString = !insideString;
-                        _string = "";
+                        part = "";
                     }
                     else // No args before the quote, just import it
                         insideString = true;
@@ -604,20 +602,20 @@ namespace Evderen.PExplorer.WebBrowserFrontendPlugin
             }
 
             // Add next string
-            _string = query.Substring(markNext, markIndex);
+            part = query.Substring(markNext, markIndex);
             if (insideString)
             {
-                if (_string != "")
+                if (part != "")
                 {
                     if (nextNegative) // Negative field inside query
-                        parameters.Add("-" + _string);
+                        parameters.Add("-" + part);
                     else
-                        parameters.Add(_string);
+                        parameters.Add(part);
                 }
             }
             else
             {
-                string[] parsed = _string.Split(" ".ToCharArray());
+                string[] parsed = part.Split(" ".ToCharArray());
                 foreach (string n in parsed)
                     if (n != "") parameters.Add(n);
             }
