@@ -188,11 +188,11 @@ namespace Evderen.PExplorer.CloudPluginBase
             {
                 if (a != null && IsDeliciousTag(a))
                 {
-                    object obj = ExtractAttribute(a, DeliciousTagCountAttributeType);
-                    if (obj != null)
+                    object count = ExtractAttribute(a, DeliciousTagCountAttributeType);
+                    if (count != null)
                     {
                         tags.Add(a.Name);
-                        counts.Add((int)obj);
+                        counts.Add((int)count);
                     }
                 }
             }
@@ -286,10 +286,10 @@ namespace Evderen.PExplorer.CloudPluginBase
         #region -- Artifact properties --
         public static DateTime ExtractDate(Artifact a)
         {
-            object obj = ArtifactProcessor.ExtractAttribute(a, ArtifactProcessor.DateUpdatedAttributeType);
-            if (obj != null)
+            object date = ArtifactProcessor.ExtractAttribute(a, ArtifactProcessor.DateUpdatedAttributeType);
+            if (date != null)
             {
-                return (DateTime)obj;
+                return (DateTime)date;
             }
             return DateTime.Now;
         }
@@ -442,19 +442,19 @@ namespace Evderen.PExplorer.CloudPluginBase
             {
                 return 0;
             }
-            int num = Math.Min(max, collection.FetchedCount);
-            int num2 = Math.Min(offset, collection.FetchedCount);
+            int end = Math.Min(max, collection.FetchedCount);
+            int start = Math.Min(offset, collection.FetchedCount);
             IEnumerator<Artifact> enumerator = collection.GetEnumerator();
-            int num3 = 0;
-            for (int i = 0; i < num; i++)
+            int loadedCount = 0;
+            for (int i = 0; i < end; i++)
             {
                 enumerator.MoveNext();
-                if (i >= num2 && enumerator.Current != null && ArtifactProcessor.PageLoaded(enumerator.Current))
+                if (i >= start && enumerator.Current != null && ArtifactProcessor.PageLoaded(enumerator.Current))
                 {
-                    num3++;
+                    loadedCount++;
                 }
             }
-            return num3;
+            return loadedCount;
         }
         public static int CountLoadedServerPages(IArtifactEnumerable collection, int offset, int max)
         {
@@ -462,19 +462,19 @@ namespace Evderen.PExplorer.CloudPluginBase
             {
                 return 0;
             }
-            int num = Math.Min(max, collection.FetchedCount);
-            int num2 = Math.Min(offset, collection.FetchedCount);
+            int end = Math.Min(max, collection.FetchedCount);
+            int start = Math.Min(offset, collection.FetchedCount);
             IEnumerator<Artifact> enumerator = collection.GetEnumerator();
-            int num3 = 0;
-            for (int i = 0; i < num; i++)
+            int loadedCount = 0;
+            for (int i = 0; i < end; i++)
             {
                 enumerator.MoveNext();
-                if (i >= num2 && enumerator.Current != null && ArtifactProcessor.ServerPageLoaded(enumerator.Current))
+                if (i >= start && enumerator.Current != null && ArtifactProcessor.ServerPageLoaded(enumerator.Current))
                 {
-                    num3++;
+                    loadedCount++;
                 }
             }
-            return num3;
+            return loadedCount;
         }
         #endregion
 
