@@ -16,21 +16,21 @@ namespace Evderen.PExplorer.FrontendPlugin.Util
             {
                 return parent;
             }
-            int num = 0;
+            int index = 0;
             for (int i = 0; i < count; i++)
             {
                 TreeArtifact current = parent.Children[i];
                 if (current.Equals(art))
                 {
-                    num = i;
+                    index = i;
                     break;
                 }
             }
-            if (num + 1 < count)
+            if (index + 1 < count)
             {
-                return parent.Children[num + 1];
+                return parent.Children[index + 1];
             }
-            return parent.Children[num - 1];
+            return parent.Children[index - 1];
         }
 
     }
