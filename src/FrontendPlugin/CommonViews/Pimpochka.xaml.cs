@@ -334,15 +334,15 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
     Point GetPosition(ImagedButton button)
     {
       FrameworkElement me = this;
-      GeneralTransform t1 = button.TransformToVisual(me);
-      Point p1 = t1.Transform(new Point(0, 0));
+      GeneralTransform buttonTransform = button.TransformToVisual(me);
+      Point buttonOffset = buttonTransform.Transform(new Point(0, 0));
 
-      GeneralTransform t2 = MyContainer.TransformToVisual(MainWindow);
-      Point p2 = t2.Transform(new Point(0, 0));
+      GeneralTransform containerTransform = MyContainer.TransformToVisual(MainWindow);
+      Point containerOffset = containerTransform.Transform(new Point(0, 0));
 
-      Point p3 = new Point(p1.X + p2.X, p1.Y + p2.Y);
+      Point position = new Point(buttonOffset.X + containerOffset.X, buttonOffset.Y + containerOffset.Y);
 
-      return p3;
+      return position;
     }
 
     private bool dontMove;
