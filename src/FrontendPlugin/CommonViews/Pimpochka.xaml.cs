@@ -72,8 +72,7 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
         }
         else
         {
-          var x = _pimpArtifact.Graph.GetConnected(_pimpArtifact);
-          return x;
+          return _pimpArtifact.Graph.GetConnected(_pimpArtifact);
         }
       }
     }
@@ -126,8 +125,7 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
       get
       {
         lastVisibleTotal = GetElementCount();
-        string shortened = string.Format("{0} of {1}", LastVisible + 1, lastVisibleTotal);
-        return shortened;
+        return string.Format("{0} of {1}", LastVisible + 1, lastVisibleTotal);
       }
     }
 
@@ -340,9 +338,7 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
       GeneralTransform containerTransform = MyContainer.TransformToVisual(MainWindow);
       Point containerOffset = containerTransform.Transform(new Point(0, 0));
 
-      Point position = new Point(buttonOffset.X + containerOffset.X, buttonOffset.Y + containerOffset.Y);
-
-      return position;
+      return new Point(buttonOffset.X + containerOffset.X, buttonOffset.Y + containerOffset.Y);
     }
 
     private bool dontMove;
