@@ -18,7 +18,7 @@ namespace Evderen.PExplorer.CloudPluginBase
         #region -- Private members --
         
         private BackgroundWorker bgw;
-        private MapAsyncCompletedEventHandler cd;
+        private MapAsyncCompletedEventHandler mapAsyncCompleted;
         private String[] SearchedWords
         {
             get;
@@ -140,9 +140,9 @@ namespace Evderen.PExplorer.CloudPluginBase
         public event MapAsyncCompletedEventHandler MapAsyncCompleted
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { cd += value; }
+            add { mapAsyncCompleted += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { cd -= value; }
+            remove { mapAsyncCompleted -= value; }
         }
         void bgw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -151,9 +151,9 @@ namespace Evderen.PExplorer.CloudPluginBase
             {
                 Logging.Error(e.Error, "Mapping the tags failed");
             }
-            if (null != cd)
+            if (null != mapAsyncCompleted)
             {
-                cd(e.Error == null ? e.Result as ProcessingResult : null);
+                mapAsyncCompleted(e.Error == null ? e.Result as ProcessingResult : null);
             }
         }
 

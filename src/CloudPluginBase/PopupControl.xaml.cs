@@ -27,7 +27,7 @@ namespace Evderen.PExplorer.CloudPluginBase
     /// <summary>
     /// Backing delegate for ButtonClicked; it stays null until a handler subscribes.
     /// </summary>
-    private SearchButtonClicked ca = null;
+    private SearchButtonClicked buttonClicked = null;
 
     public PopupControl()
     {
@@ -91,8 +91,8 @@ namespace Evderen.PExplorer.CloudPluginBase
 
     public event SearchButtonClicked ButtonClicked
     {
-      add { ca += value; }
-      remove { ca -= value;}
+      add { buttonClicked += value; }
+      remove { buttonClicked -= value;}
     }
     
     /// <summary>
@@ -100,9 +100,9 @@ namespace Evderen.PExplorer.CloudPluginBase
     /// </summary>
     private void BtnClicked(ClickedButton btn)
     {
-      if (ca != null)
+      if (buttonClicked != null)
       {
-        ca(this, btn);
+        buttonClicked(this, btn);
       }
     }
     

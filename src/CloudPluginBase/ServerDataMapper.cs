@@ -8,7 +8,7 @@ namespace Evderen.PExplorer.CloudPluginBase
     class ServerDataMapper : IDataMapper
     {
         private BackgroundWorker bgw;
-        private MapAsyncCompletedEventHandler ce;
+        private MapAsyncCompletedEventHandler mapAsyncCompleted;
         private string[] SearchedWords
         {
             get;
@@ -131,9 +131,9 @@ namespace Evderen.PExplorer.CloudPluginBase
         public event MapAsyncCompletedEventHandler MapAsyncCompleted
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { ce += value; }
+            add { mapAsyncCompleted += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { ce -= value; }
+            remove { mapAsyncCompleted -= value; }
         }
         void bgw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -142,9 +142,9 @@ namespace Evderen.PExplorer.CloudPluginBase
             {
                 Evderen.PExplorer.Core.Util.Logging.Error(e.Error, "Mapping the servers failed");
             }
-            if (null != ce)
+            if (null != mapAsyncCompleted)
             {
-                ce(e.Error == null ? e.Result as ProcessingResult : null);
+                mapAsyncCompleted(e.Error == null ? e.Result as ProcessingResult : null);
             }
         }
         #endregion

@@ -27,7 +27,7 @@ namespace Evderen.PExplorer.CloudPluginBase
     /// <summary>
     /// Backing delegate for ButtonClicked; it is null while no one has subscribed.
     /// </summary>
-    private SearchButtonClicked cc = null;
+    private SearchButtonClicked buttonClicked = null;
 
     public ViewPopupControl()
     {
@@ -100,8 +100,8 @@ namespace Evderen.PExplorer.CloudPluginBase
 
     public event SearchButtonClicked ButtonClicked
     {
-      add { cc += value; }
-      remove { cc -= value; }
+      add { buttonClicked += value; }
+      remove { buttonClicked -= value; }
     }
     
     /// <summary>
@@ -109,9 +109,9 @@ namespace Evderen.PExplorer.CloudPluginBase
     /// </summary>
     private void BtnClicked(ClickedButton btn)
     {
-      if (cc != null)
+      if (buttonClicked != null)
       {
-        cc(this, btn);
+        buttonClicked(this, btn);
       }
     }
     

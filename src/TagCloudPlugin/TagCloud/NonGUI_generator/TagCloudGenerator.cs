@@ -20,7 +20,7 @@ namespace Evderen.PExplorer.TagCloudPlugin.TagCloud.NonGUI_generator
     {
         #region Members
         private string[] _exWords;
-        private MapAsyncCompletedEventHandler cn;
+        private MapAsyncCompletedEventHandler creationCompleted;
         private DataMapper dataMapper;
         private GeneratorSettings dummySettings = new GeneratorSettings();
         #endregion Members
@@ -85,8 +85,8 @@ namespace Evderen.PExplorer.TagCloudPlugin.TagCloud.NonGUI_generator
         private void dataMapper_MapAsyncCompleted(ProcessingResult res)
         {
             // Invoke the derived callback if not null
-            if (cn != null)
-                cn.Invoke(res);
+            if (creationCompleted != null)
+                creationCompleted.Invoke(res);
 
             if (QueueCanProceed())
                 dataMapper.MapAsync(workerQueue.PopItem());
@@ -95,9 +95,9 @@ namespace Evderen.PExplorer.TagCloudPlugin.TagCloud.NonGUI_generator
         public event MapAsyncCompletedEventHandler CreationCompleeted
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { cn += value; }
+            add { creationCompleted += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { cn -= value; }
+            remove { creationCompleted -= value; }
         }
     }
 }
