@@ -103,7 +103,7 @@ namespace Evderen.PExplorer.CloudPluginBase
         {
             if (!ViewControl.IsVisible) return;
 
-            if (((Object)item).Equals(artifact))
+            if (item.Equals(artifact))
             {
                 ProcessArtifact(artifact, false);
             }
@@ -147,7 +147,7 @@ namespace Evderen.PExplorer.CloudPluginBase
         {
             if (res != null && res.words != null)
             {
-                if (!((Object)res.art).Equals(Artifact))
+                if (!res.art.Equals(Artifact))
                 {
                     // a result for an artifact no longer shown counts as done
                     if (QueueCanProceed()) DataMapper.MapAsync(workerQueue.PopItem());

@@ -175,18 +175,18 @@ namespace Evderen.PExplorer.ServerCloudPlugin
             if (!this.ViewControl.IsVisible) return;
 
             // is viewArtifact
-            if (((Object)item).Equals(this.artifact))
+            if (item.Equals(this.artifact))
             {
                 ProcessArtifact(this.artifact, false);
             }
 
             // if the calling artifact is the father of ViewArtifact
-            if (((Object)item.Parent) != null && ((Object)item.Parent).Equals(this.artifact))
+            if (item.Parent != null && item.Parent.Equals(this.artifact))
             {
                 ProcessArtifact(this.artifact, true);
             }
 
-            if (((Object)item.Children) != null && this.ServerCloudControl.Lookup.HasEntry(item))
+            if (item.Children != null && this.ServerCloudControl.Lookup.HasEntry(item))
             {
                 this.ServerCloudControl.ProcessSizeDefinitionArtifact(item, true);
             }
@@ -389,7 +389,7 @@ namespace Evderen.PExplorer.ServerCloudPlugin
             if (res != null && res.words != null)
             {
                 // store (probably) new tags sorted for plugin properties
-                if (!((Object)res.art).Equals(this.Artifact))
+                if (!res.art.Equals(this.Artifact))
                 {
                     // regard this as if the work had been done"
                     if (QueueCanProceed()) DataMapper.MapAsync(workerQueue.PopItem());
