@@ -398,47 +398,47 @@ namespace Evderen.PExplorer.TagCloudPlugin
         private void InitColors()
         {
             SearchedTagBgClr = new Color();
-            SearchedTagBgClr.A = (byte)255;
-            SearchedTagBgClr.R = (byte)159;
-            SearchedTagBgClr.G = (byte)210;
-            SearchedTagBgClr.B = (byte)147;
+            SearchedTagBgClr.A = 255;
+            SearchedTagBgClr.R = 159;
+            SearchedTagBgClr.G = 210;
+            SearchedTagBgClr.B = 147;
 
             DelicoiusTagClr = new Color();
-            DelicoiusTagClr.A = (byte)255;
-            DelicoiusTagClr.R = (byte)2;
-            DelicoiusTagClr.G = (byte)110;
-            DelicoiusTagClr.B = (byte)121;
+            DelicoiusTagClr.A = 255;
+            DelicoiusTagClr.R = 2;
+            DelicoiusTagClr.G = 110;
+            DelicoiusTagClr.B = 121;
 
 
             ColorLookup[0] = new Color();
-            ColorLookup[0].A = (byte)255;
-            ColorLookup[0].R = (byte)181;
-            ColorLookup[0].G = (byte)31;
-            ColorLookup[0].B = (byte)0;
+            ColorLookup[0].A = 255;
+            ColorLookup[0].R = 181;
+            ColorLookup[0].G = 31;
+            ColorLookup[0].B = 0;
 
             ColorLookup[1] = new Color();
-            ColorLookup[1].A = (byte)255;
-            ColorLookup[1].R = (byte)174;
-            ColorLookup[1].G = (byte)97;
-            ColorLookup[1].B = (byte)0;
+            ColorLookup[1].A = 255;
+            ColorLookup[1].R = 174;
+            ColorLookup[1].G = 97;
+            ColorLookup[1].B = 0;
 
             ColorLookup[2] = new Color();
-            ColorLookup[2].A = (byte)255;
-            ColorLookup[2].R = (byte)0;
-            ColorLookup[2].G = (byte)141;
-            ColorLookup[2].B = (byte)156;
+            ColorLookup[2].A = 255;
+            ColorLookup[2].R = 0;
+            ColorLookup[2].G = 141;
+            ColorLookup[2].B = 156;
 
             ColorLookup[3] = new Color();
-            ColorLookup[3].A = (byte)255;
-            ColorLookup[3].R = (byte)0;
-            ColorLookup[3].G = (byte)94;
-            ColorLookup[3].B = (byte)158;
+            ColorLookup[3].A = 255;
+            ColorLookup[3].R = 0;
+            ColorLookup[3].G = 94;
+            ColorLookup[3].B = 158;
 
             ColorLookup[4] = new Color();
-            ColorLookup[4].A = (byte)255;
-            ColorLookup[4].R = (byte)73;
-            ColorLookup[4].G = (byte)0;
-            ColorLookup[4].B = (byte)158;
+            ColorLookup[4].A = 255;
+            ColorLookup[4].R = 73;
+            ColorLookup[4].G = 0;
+            ColorLookup[4].B = 158;
         }
         #endregion
     }
