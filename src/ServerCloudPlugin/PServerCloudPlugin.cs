@@ -17,7 +17,7 @@ using Evderen.PExplorer.TagCloudPlugin.CloudPluginBase.Utils;
 
 using SCS = Evderen.PExplorer.ServerCloudPlugin.ServerCloudSettings;
 
-using TCS = Evderen.PExplorer.TagCloudPlugin.Properties.SCSettings;
+using Evderen.PExplorer.TagCloudPlugin.Properties;
 using ComParams = Evderen.PExplorer.FrontendPlugin.CommonViews;
 using Evderen.PExplorer.Collections;
 
@@ -26,14 +26,14 @@ namespace Evderen.PExplorer.ServerCloudPlugin
     class DeliciousRootServerState : ServerCloudState
     {
         public DeliciousRootServerState()
-            : base(TCS.Default.SCDefaultTagLimit, 0, SortOrder.StringToMode(TCS.Default.SCDefaultSortMode), string.Empty, string.Empty, Visibility.Collapsed)
+            : base(SCSettings.Default.SCDefaultTagLimit, 0, SortOrder.StringToMode(SCSettings.Default.SCDefaultSortMode), string.Empty, string.Empty, Visibility.Collapsed)
         { }
     }
 
     class CachableServerState : ServerCloudState
     {
         public CachableServerState()
-            : base(TCS.Default.SCDefaultTagLimit, 0, SortOrder.StringToMode(TCS.Default.SCDefaultSortMode), string.Empty, string.Empty, Visibility.Visible)
+            : base(SCSettings.Default.SCDefaultTagLimit, 0, SortOrder.StringToMode(SCSettings.Default.SCDefaultSortMode), string.Empty, string.Empty, Visibility.Visible)
         {
 
         }
@@ -42,7 +42,7 @@ namespace Evderen.PExplorer.ServerCloudPlugin
     class PageServerState : ServerCloudState
     {
         public PageServerState()
-            : base(TCS.Default.SCDefaultTagLimit, 0, SortOrder.StringToMode(TCS.Default.SCDefaultSortMode), string.Empty, string.Empty, Visibility.Collapsed)
+            : base(SCSettings.Default.SCDefaultTagLimit, 0, SortOrder.StringToMode(SCSettings.Default.SCDefaultSortMode), string.Empty, string.Empty, Visibility.Collapsed)
         {
         }
     }
