@@ -126,9 +126,9 @@ namespace Evderen.PExplorer.TagCloudPlugin
             if (root != null)
             {
                 int start = 0;
-                int end = 0;
-                int typeStart = 0;
-                bool isNotWord = false;
+                int tokenLength = 0;
+                int firstCharIndex = 0;
+                bool insideQuotes = false;
                 string word = "";
                 char exceptionalWordSplitter = '\"';
                 List<string> words = new List<string>();
@@ -136,10 +136,10 @@ namespace Evderen.PExplorer.TagCloudPlugin
                 {
                     if (root.Name[i].Equals(exceptionalWordSplitter))
                     {
-                        if ((start != 0 || end != 0))
+                        if ((start != 0 || tokenLength != 0))
                         {
-                            word = root.Name.Substring(typeStart, end);
-                            if (isNotWord)
+                            word = root.Name.Substring(firstCharIndex, tokenLength);
+                            if (insideQuotes)
                             {
                                 words.Add(word);
                             }
@@ -152,23 +152,23 @@ namespace Evderen.PExplorer.TagCloudPlugin
                                 }
                             }
 
-                            end = 0;
-                            isNotWord = !isNotWord;
+                            tokenLength = 0;
+                            insideQuotes = !insideQuotes;
                             word = "";
                         }
                         else
                         {
-                            isNotWord = true;
+                            insideQuotes = true;
                         }
-                        typeStart = i + 1;
+                        firstCharIndex = i + 1;
                     }
                     else
                     {
-                        end++;
+                        tokenLength++;
                     }
                 }
-                word = root.Name.Substring(typeStart, end);
-                if (isNotWord)
+                word = root.Name.Substring(firstCharIndex, tokenLength);
+                if (insideQuotes)
                 {
                     words.Add(word);
                 }
