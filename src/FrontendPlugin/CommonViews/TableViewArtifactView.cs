@@ -128,19 +128,19 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
 
         private void DisplayArtifact(TreeArtifact tart)
         {
-            Artifact var = tart.MyArtifact;
-            if (var == null)
+            Artifact art = tart.MyArtifact;
+            if (art == null)
             {
                 return;
             }
-            Logging.Debug("Table: " + var.Name);
+            Logging.Debug("Table: " + art.Name);
 
             ClearGrid();
-            IArtifactEnumerable children = Graph.GetConnected(var);
+            IArtifactEnumerable children = Graph.GetConnected(art);
 
             if (children != null)
             {
-                int numChildren = ArtifactIconHelper.GetVisibleChildrenCount(var);
+                int numChildren = ArtifactIconHelper.GetVisibleChildrenCount(art);
                 
                 try
                 {
