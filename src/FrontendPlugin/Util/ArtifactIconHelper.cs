@@ -26,7 +26,6 @@ namespace Evderen.PExplorer.FrontendPlugin.Util
             {
                 LoadAttribute(item.Graph.AttributeRegistry);
             }    
-            ImageSource ret;
             var e = item[displayIconAttribute].Value;
             if (e != null)
             {
@@ -36,8 +35,7 @@ namespace Evderen.PExplorer.FrontendPlugin.Util
                     return ImageStorage.GetSource(s);
                 }
             }
-            ret = ImageStorage.GetSource(item.Type.Name);
-            return ret;
+            return ImageStorage.GetSource(item.Type.Name);
         }
 
         public static int GetVisibleChildrenCount(Artifact item)
@@ -50,9 +48,7 @@ namespace Evderen.PExplorer.FrontendPlugin.Util
                 boundary = (int)item[lastVisibleAttribute].Value + 1;
             }
 
-            int val = Math.Min(children.FetchedCount, boundary);
-
-            return val;
+            return Math.Min(children.FetchedCount, boundary);
         }
 
         private static void LoadAttribute(AttributeTypesRegistry attributeTypesRegistry)
