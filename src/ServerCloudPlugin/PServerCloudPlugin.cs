@@ -228,8 +228,7 @@ namespace Evderen.PExplorer.ServerCloudPlugin
 
             if (art.Children == null)
             {
-                CacheFacade cf = art.Graph.MyCache;
-                cf.Enqueue(art, ElementUpdateKind.GraphStructureChange);
+                art.Graph.MyCache.Enqueue(art, ElementUpdateKind.GraphStructureChange);
             }
             else
             {

@@ -40,8 +40,7 @@ namespace Evderen.PExplorer.ServerCloudPlugin
                 queryTokens[i] = "";
             }
             queryTokens.Insert(0, word);
-            string s = AssembleQuery(queryTokens);
-            return s;
+            return AssembleQuery(queryTokens);
         }
 
         public static string AddWord(string query, string word)

@@ -93,8 +93,7 @@ namespace Evderen.PExplorer.TagCloudPlugin
 
         public List<MappingItem> GetMappingItems(Artifact a)
         {
-            List<MappingItem> mItems = ArtifactProcessor.ExtractFromCollection<MappingItem, TextMappingItem>(a.Children, settings.HtmlFetchDepth, ArtifactProcessor.ExtractText);
-            return mItems;
+            return ArtifactProcessor.ExtractFromCollection<MappingItem, TextMappingItem>(a.Children, settings.HtmlFetchDepth, ArtifactProcessor.ExtractText);
         }
 
         #endregion
