@@ -17,7 +17,7 @@ using Evderen.PExplorer.TagCloudPlugin.CloudPluginBase.Utils;
 
 using SCS = Evderen.PExplorer.ServerCloudPlugin.ServerCloudSettings;
 
-using TCS = Evderen.PExplorer.TagCloudPlugin.Properties.SCSettings;
+using Evderen.PExplorer.TagCloudPlugin.Properties;
 using ComParams = Evderen.PExplorer.FrontendPlugin.CommonViews;
 using Evderen.PExplorer.Collections;
 
@@ -26,14 +26,14 @@ namespace Evderen.PExplorer.ServerCloudPlugin
     class DeliciousRootServerState : ServerCloudState
     {
         public DeliciousRootServerState()
-            : base(TCS.Default.SCDefaultTagLimit, 0, SortOrder.StringToMode(TCS.Default.SCDefaultSortMode), string.Empty, string.Empty, Visibility.Collapsed)
+            : base(SCSettings.Default.SCDefaultTagLimit, 0, SortOrder.StringToMode(SCSettings.Default.SCDefaultSortMode), string.Empty, string.Empty, Visibility.Collapsed)
         { }
     }
 
     class CachableServerState : ServerCloudState
     {
         public CachableServerState()
-            : base(TCS.Default.SCDefaultTagLimit, 0, SortOrder.StringToMode(TCS.Default.SCDefaultSortMode), string.Empty, string.Empty, Visibility.Visible)
+            : base(SCSettings.Default.SCDefaultTagLimit, 0, SortOrder.StringToMode(SCSettings.Default.SCDefaultSortMode), string.Empty, string.Empty, Visibility.Visible)
         {
 
         }
@@ -42,7 +42,7 @@ namespace Evderen.PExplorer.ServerCloudPlugin
     class PageServerState : ServerCloudState
     {
         public PageServerState()
-            : base(TCS.Default.SCDefaultTagLimit, 0, SortOrder.StringToMode(TCS.Default.SCDefaultSortMode), string.Empty, string.Empty, Visibility.Collapsed)
+            : base(SCSettings.Default.SCDefaultTagLimit, 0, SortOrder.StringToMode(SCSettings.Default.SCDefaultSortMode), string.Empty, string.Empty, Visibility.Collapsed)
         {
         }
     }
@@ -175,18 +175,18 @@ namespace Evderen.PExplorer.ServerCloudPlugin
             if (!this.ViewControl.IsVisible) return;
 
             // is viewArtifact
-            if (((Object)item).Equals(this.artifact))
+            if (item.Equals(this.artifact))
             {
                 ProcessArtifact(this.artifact, false);
             }
 
             // if the calling artifact is the father of ViewArtifact
-            if (((Object)item.Parent) != null && ((Object)item.Parent).Equals(this.artifact))
+            if (item.Parent != null && item.Parent.Equals(this.artifact))
             {
                 ProcessArtifact(this.artifact, true);
             }
 
-            if (((Object)item.Children) != null && this.ServerCloudControl.Lookup.HasEntry(item))
+            if (item.Children != null && this.ServerCloudControl.Lookup.HasEntry(item))
             {
                 this.ServerCloudControl.ProcessSizeDefinitionArtifact(item, true);
             }
@@ -228,8 +228,7 @@ namespace Evderen.PExplorer.ServerCloudPlugin
 
             if (art.Children == null)
             {
-                CacheFacade cf = art.Graph.MyCache;
-                cf.Enqueue(art, ElementUpdateKind.GraphStructureChange);
+                art.Graph.MyCache.Enqueue(art, ElementUpdateKind.GraphStructureChange);
             }
             else
             {
@@ -389,7 +388,7 @@ namespace Evderen.PExplorer.ServerCloudPlugin
             if (res != null && res.words != null)
             {
                 // store (probably) new tags sorted for plugin properties
-                if (!((Object)res.art).Equals(this.Artifact))
+                if (!res.art.Equals(this.Artifact))
                 {
                     // regard this as if the work had been done"
                     if (QueueCanProceed()) DataMapper.MapAsync(workerQueue.PopItem());

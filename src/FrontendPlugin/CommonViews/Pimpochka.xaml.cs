@@ -72,8 +72,7 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
         }
         else
         {
-          var x = _pimpArtifact.Graph.GetConnected(_pimpArtifact);
-          return x;
+          return _pimpArtifact.Graph.GetConnected(_pimpArtifact);
         }
       }
     }
@@ -126,8 +125,7 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
       get
       {
         lastVisibleTotal = GetElementCount();
-        string shortened = string.Format("{0} of {1}", LastVisible + 1, lastVisibleTotal);
-        return shortened;
+        return string.Format("{0} of {1}", LastVisible + 1, lastVisibleTotal);
       }
     }
 
@@ -334,15 +332,13 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
     Point GetPosition(ImagedButton button)
     {
       FrameworkElement me = this;
-      GeneralTransform t1 = button.TransformToVisual(me);
-      Point p1 = t1.Transform(new Point(0, 0));
+      GeneralTransform buttonTransform = button.TransformToVisual(me);
+      Point buttonOffset = buttonTransform.Transform(new Point(0, 0));
 
-      GeneralTransform t2 = MyContainer.TransformToVisual(MainWindow);
-      Point p2 = t2.Transform(new Point(0, 0));
+      GeneralTransform containerTransform = MyContainer.TransformToVisual(MainWindow);
+      Point containerOffset = containerTransform.Transform(new Point(0, 0));
 
-      Point p3 = new Point(p1.X + p2.X, p1.Y + p2.Y);
-
-      return p3;
+      return new Point(buttonOffset.X + containerOffset.X, buttonOffset.Y + containerOffset.Y);
     }
 
     private bool dontMove;
@@ -376,7 +372,7 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
       }
 
       System.Drawing.Point currentMouse = System.Windows.Forms.Cursor.Position;
-      if (GetDistance(currentMouse, lastMouse) > PrefetchPageSize)
+      if (GetDistance(currentMouse, lastMouse) > 100)
       {
         return;
       }
