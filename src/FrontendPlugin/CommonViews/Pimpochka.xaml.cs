@@ -372,7 +372,7 @@ namespace Evderen.PExplorer.FrontendPlugin.CommonViews
       }
 
       System.Drawing.Point currentMouse = System.Windows.Forms.Cursor.Position;
-      if (GetDistance(currentMouse, lastMouse) > 100)
+      if (GetDistance(currentMouse, lastMouse) > PrefetchPageSize)
       {
         return;
       }
