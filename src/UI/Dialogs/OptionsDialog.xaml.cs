@@ -81,10 +81,10 @@ namespace Evderen.PExplorer.UI.Dialogs {
                 MessageBox.Show(this, message ?? "One of the options set incorrectly", "Error");
                 return;
             }
-            string message3;
+            string pluginMessage;
             foreach (SettingsControl control in pluginOptions) {
-                if (!control.CanExit(out message3)) {
-                    MessageBox.Show(this, message3 ?? "One of the options set incorrectly", "Error");
+                if (!control.CanExit(out pluginMessage)) {
+                    MessageBox.Show(this, pluginMessage ?? "One of the options set incorrectly", "Error");
                     return;
                 }
             }
@@ -133,9 +133,9 @@ namespace Evderen.PExplorer.UI.Dialogs {
         private void ResetDefaultSettings(){
             // The pending-update flag is kept across Reset, and the result is saved at once
             // instead of waiting for Apply or OK.
-            bool flag = Settings.Default.UpdateVersionNeeded;
+            bool updateVersionNeeded = Settings.Default.UpdateVersionNeeded;
             Settings.Default.Reset();
-            Settings.Default.UpdateVersionNeeded = flag;
+            Settings.Default.UpdateVersionNeeded = updateVersionNeeded;
             Settings.Default.Save();
         }
 
