@@ -165,7 +165,7 @@ namespace Evderen.PExplorer.UI.Dialogs {
             IEnumerable<Core.Plugins.Plugin> plugins = PLinq.Where<Core.Plugins.Plugin>(callback.PluginManager.GetPlugins(), x => x is ISettingsProvider);
             foreach (var plugin in plugins) {
                 var item = (plugin as ISettingsProvider).SettingsControl;
-                if (item != null && item != null && item is SettingsControl) {
+                if (item != null && item is SettingsControl) {
                     tviPlugins.Items.Add(new TreeViewItem { Header = ((SettingsControl)item).DisplayedName, Tag = item });
                     pluginOptions.Add(item as SettingsControl);
                     (item as SettingsControl).OptionsValueChanged += SettingsPropertyChanged;
