@@ -37,23 +37,23 @@ namespace Evderen.PExplorer.UI.Util
 
         internal delegate void NoArgsEventHandler();
 
-        private NoArgsEventHandler ak;
+        private NoArgsEventHandler settingsLoaded;
         internal event NoArgsEventHandler SettingsLoaded
         {
             add
             {
                 lock (this)
                 {
-                    // Handlers are kept in ak under a lock on this instance, so subscribing from
-                    // several threads does not lose a handler.
-                    this.ak += value;
+                    // Handlers are kept in settingsLoaded under a lock on this instance, so subscribing
+                    // from several threads does not lose a handler.
+                    this.settingsLoaded += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    this.ak -= value;
+                    this.settingsLoaded -= value;
                 }
             }
         }
@@ -312,7 +312,7 @@ namespace Evderen.PExplorer.UI.Util
 
             // SettingsLoaded is raised on a thread pool thread, so handlers may start before
             // DisplayLoadedArtifacts runs.
-            System.Threading.Tasks.Task.Run(new Action(ak));
+            System.Threading.Tasks.Task.Run(new Action(settingsLoaded));
         }
 
         private void DisplayLoadedArtifacts()
