@@ -125,7 +125,7 @@ namespace Evderen.PExplorer.UI.Util
 
                 LocalSC savedTabs = new LocalSC();
 
-                foreach (DetailsViewTabItem ti in tabDetails.Items as System.Collections.IEnumerable)
+                foreach (DetailsViewTabItem ti in tabDetails.Items)
                 {
                     string uri = ti.ActiveTreeArtifact.MyArtifact.Uri;
                     // Tabs are not deduplicated, so two tabs on the same artifact are both stored,
@@ -339,8 +339,7 @@ namespace Evderen.PExplorer.UI.Util
             NewTabDelegate Del = new NewTabDelegate(mainApp.NewTab);
             // Dispatcher.Invoke runs mainApp.NewTab on the UI thread and waits, so the new tab can
             // be returned to a caller on any thread.
-            object retVal = mainApp.MainWindow.Dispatcher.Invoke(DispatcherPriority.Normal, Del, art);
-            return retVal as DetailsViewTabItem;
+            return mainApp.MainWindow.Dispatcher.Invoke(DispatcherPriority.Normal, Del, art) as DetailsViewTabItem;
         }
 
         private TreeArtifact toLoad;
