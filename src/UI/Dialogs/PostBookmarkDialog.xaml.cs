@@ -374,8 +374,8 @@ namespace Evderen.PExplorer.UI.Dialogs
                 return false;
             Plugin plugin = GetBookmarkingPlugin(DeliciousPluginName);
             Command[] commands = plugin.GetAvailableCommands(DeliciousRoot);
-            Command loginСommand = commands.FirstOrDefault(x => x.Text == "Login");
-            return loginСommand == null;
+            Command loginCommand = commands.FirstOrDefault(x => x.Text == "Login");
+            return loginCommand == null;
         }
 
         /// <summary>
@@ -448,11 +448,11 @@ namespace Evderen.PExplorer.UI.Dialogs
             {
                 foreach (var tag in tags)
                 {
-                    var блок = new PTextBlock(tag);
-                    блок.MouseDown += block_MouseDown;
-                    блок.MouseEnter += block_MouseEnter;
-                    блок.MouseLeave += block_MouseLeave;
-                    wpTags.Children.Add(блок);
+                    var block = new PTextBlock(tag);
+                    block.MouseDown += block_MouseDown;
+                    block.MouseEnter += block_MouseEnter;
+                    block.MouseLeave += block_MouseLeave;
+                    wpTags.Children.Add(block);
                 }
             }
         }
