@@ -725,8 +725,7 @@ namespace Evderen.PExplorer.UI.Dialogs
         /// </summary>
         private object GetItem(IEnumerable collection, PFolder folder)
         {
-            var pFolderItem = collection.FirstOrDefault((x)=>x is PFolder && (x as PFolder).Path == folder.Path);
-            return pFolderItem;
+            return collection.FirstOrDefault((x)=>x is PFolder && (x as PFolder).Path == folder.Path);
         }
 
         private void btnFF_Click(object sender, RoutedEventArgs e)
