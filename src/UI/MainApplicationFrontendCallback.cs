@@ -304,8 +304,8 @@ namespace Evderen.PExplorer.UI
 			// Plugins are expected beside the executable; the NonPluginDlls setting is handed to
 			// the scan along with the directory.
 			string directory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-			string parse = Settings.Default.NonPluginDlls;
-			pluginManager.ScanDirectory(directory, parse);
+			string nonPluginDlls = Settings.Default.NonPluginDlls;
+			pluginManager.ScanDirectory(directory, nonPluginDlls);
 		}
 
 		private void GetBackends()
@@ -593,12 +593,12 @@ namespace Evderen.PExplorer.UI
 		{
 			// BeginInvoke needs a concrete delegate type, so the handler is wrapped in
 			// ArtifactUpdatedDelegate.
-			ArtifactUpdatedDelegate architectWorkaround = ArtifactUpdatedReal;
+			ArtifactUpdatedDelegate artifactUpdatedReal = ArtifactUpdatedReal;
 			if (navigatorView != null && navigatorView.ViewControl != null)
 			{
 				// The sender goes as the first argument and param in the array, matching
 				// ArtifactUpdatedDelegate's two parameters in that order.
-				navigatorView.ViewControl.Dispatcher.BeginInvoke(DispatcherPriority.Normal, architectWorkaround, sender, new object[] { param });
+				navigatorView.ViewControl.Dispatcher.BeginInvoke(DispatcherPriority.Normal, artifactUpdatedReal, sender, new object[] { param });
 			}
 			else
 			{
@@ -834,7 +834,7 @@ namespace Evderen.PExplorer.UI
 			Command cmdOpenInTab = new OpenInTabCommand(this);
 			Command cmdPost = new PostBookmarkCommand(this);
 			Command cmdSearchDelete = new DeleteSearchFolderCommand(this);
-			Command cmdRefresh2 = new RefreshCommand();
+			Command cmdRefresh = new RefreshCommand();
 			Command cmdDelete = new DeleteCommand(projectGraph, this);
 			Command cmdOpenInExternalBrowser = new OpenInExternalBrowserCommand(this);
 			Command cmdOpenInDefaultApplication = new OpenInDefaultApplicationCommand(this);
@@ -847,7 +847,7 @@ namespace Evderen.PExplorer.UI
 			
 			// These local commands are offered for every artifact, subject to each command's own
 			// enabled check.
-			localCommands = new Command[] { addSearchCommand, cmdOpenInExternalBrowser, cmdOpenInDefaultApplication, cmdOpenInTab, cmdPost, cmdSearchDelete, cmdRefresh2, cmdDelete,
+			localCommands = new Command[] { addSearchCommand, cmdOpenInExternalBrowser, cmdOpenInDefaultApplication, cmdOpenInTab, cmdPost, cmdSearchDelete, cmdRefresh, cmdDelete,
 				CmdPageSend, CmdSearchSend, CmdInboundPageSend, CmdOutboundPageSend, CmdSameDomainPageSend};
 		}
 		private Dictionary<string, Command> PrepareCommands(TreeArtifact artifact)
