@@ -1259,8 +1259,7 @@ namespace Evderen.PExplorer.UI
 			{
 				words = uri;
 			}
-			var result = new RunSearchArgs(words) { SearchType = searchType };
-			return result;
+			return new RunSearchArgs(words) { SearchType = searchType };
 		}
 		private static string GetIconName(string uri, string type)
 		{
@@ -1276,7 +1275,6 @@ namespace Evderen.PExplorer.UI
 			Artifact parent = oldArtifact.Parent.MyArtifact;
 			if (parent == null)
 			{ return; }
-			TreeArtifact oldOldTreeArtifact = oldArtifact;
 			projectGraph.Delete(oldArtifact.MyArtifact);
 			// The new artifact takes the old one's place under the same parent, then both are
 			// refreshed.
@@ -1295,7 +1293,7 @@ namespace Evderen.PExplorer.UI
 					tabItem.ForceSetActiveTreeArtifact(newArtifact);
 				}
 			}
-			OnTreeArtifactReplaced(oldOldTreeArtifact, newArtifact);
+			OnTreeArtifactReplaced(oldArtifact, newArtifact);
 		}
 		internal TreeArtifact NewPage(string url)
 		{
