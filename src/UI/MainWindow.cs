@@ -182,8 +182,8 @@ namespace Evderen.PExplorer.UI
         private void MainForm_Loaded(object sender, RoutedEventArgs e)
         {
             Logging.Info("[Startup] - main window loaded. Time to load: " + App.TimeFromStart);
-            InitDelegate fplt = mainApp.LoadNavigatorPanel;
-            Dispatcher.BeginInvoke(DispatcherPriority.Normal, fplt);
+            InitDelegate loadNavigatorPanel = mainApp.LoadNavigatorPanel;
+            Dispatcher.BeginInvoke(DispatcherPriority.Normal, loadNavigatorPanel);
 
             // A check runs when the setting asks for one, or when HaveDownloadedUpdate finds a
             // recent download even with the setting off.
@@ -212,8 +212,8 @@ namespace Evderen.PExplorer.UI
 
             grdSplitter.Visibility = Visibility.Visible;
 
-            InitDelegate fith = mainApp.LoadDetailsPanel;
-            Dispatcher.BeginInvoke(DispatcherPriority.Normal, fith);
+            InitDelegate loadDetailsPanel = mainApp.LoadDetailsPanel;
+            Dispatcher.BeginInvoke(DispatcherPriority.Normal, loadDetailsPanel);
         }
 
         internal void DetailsPanelLoaded()
