@@ -61,8 +61,8 @@ namespace Evderen.PExplorer.UI
 		private static void LogException(Exception ex)
 		{
 			Directory.CreateDirectory(FileUtility.GetLogsPath());
-			var crashDbFile = Path.Combine(FileUtility.GetLogsPath(), "crash-log.txt");
-			File.AppendAllText(crashDbFile, CreateLogText(ex));
+			var crashLogFile = Path.Combine(FileUtility.GetLogsPath(), "crash-log.txt");
+			File.AppendAllText(crashLogFile, CreateLogText(ex));
 		}
 
 		private static void SendError(Exception ex)
