@@ -195,20 +195,20 @@ namespace Evderen.PExplorer.UI.Dialogs
             cmNormal.ShowCheckMargin = true;
             cmNormal.ShowImageMargin = false;
 
-            ToolStripItem openItemN = new ToolStripMenuItem("Bring to Front");
-            openItemN.Click += new EventHandler(nstmOpen_Click);
-            cmNormal.Items.Add(openItemN);
+            ToolStripItem normalItem = new ToolStripMenuItem("Bring to Front");
+            normalItem.Click += new EventHandler(nstmOpen_Click);
+            cmNormal.Items.Add(normalItem);
 
 
             cmNormal.Items.Add(new ToolStripSeparator());
 
-            openItemN = new ToolStripMenuItem("New Search from Clipboard") { ShortcutKeyDisplayString = "Ctrl+C, Ctrl+S" };
-            openItemN.Click += new EventHandler(NewSearch);
-            cmNormal.Items.Add(openItemN);
+            normalItem = new ToolStripMenuItem("New Search from Clipboard") { ShortcutKeyDisplayString = "Ctrl+C, Ctrl+S" };
+            normalItem.Click += new EventHandler(NewSearch);
+            cmNormal.Items.Add(normalItem);
 
-            openItemN = new ToolStripMenuItem("Background Search from Clipboard") { ShortcutKeyDisplayString = "Ctrl+C, Ctrl+B" };
-            openItemN.Click += new EventHandler(BackgroundSearch);
-            cmNormal.Items.Add(openItemN);
+            normalItem = new ToolStripMenuItem("Background Search from Clipboard") { ShortcutKeyDisplayString = "Ctrl+C, Ctrl+B" };
+            normalItem.Click += new EventHandler(BackgroundSearch);
+            cmNormal.Items.Add(normalItem);
 
             cmNormal.Items.Add(new ToolStripSeparator());
 
@@ -219,9 +219,9 @@ namespace Evderen.PExplorer.UI.Dialogs
 
             cmNormal.Items.Add(new ToolStripSeparator());
 
-            openItemN = new ToolStripMenuItem("Exit");
-            openItemN.Click += new EventHandler(nstmClose_Click);
-            cmNormal.Items.Add(openItemN);
+            normalItem = new ToolStripMenuItem("Exit");
+            normalItem.Click += new EventHandler(nstmClose_Click);
+            cmNormal.Items.Add(normalItem);
 
             cmNormal.Opened += new EventHandler(menu_Opened);
 
@@ -231,19 +231,19 @@ namespace Evderen.PExplorer.UI.Dialogs
             cmMinimized.ShowCheckMargin = true;
             cmMinimized.ShowImageMargin = false;
 
-            ToolStripItem openItemM = new ToolStripMenuItem("Open");
-            openItemM.Click += new EventHandler(nstmOpen_Click);
-            cmMinimized.Items.Add(openItemM);
+            ToolStripItem minimizedItem = new ToolStripMenuItem("Open");
+            minimizedItem.Click += new EventHandler(nstmOpen_Click);
+            cmMinimized.Items.Add(minimizedItem);
 
             cmMinimized.Items.Add(new ToolStripSeparator());
 
-            openItemM = new ToolStripMenuItem("New Search from Clipboard") { ShortcutKeyDisplayString = "Ctrl+C, Ctrl+S" };
-            openItemM.Click += new EventHandler(NewSearch);
-            cmMinimized.Items.Add(openItemM);
+            minimizedItem = new ToolStripMenuItem("New Search from Clipboard") { ShortcutKeyDisplayString = "Ctrl+C, Ctrl+S" };
+            minimizedItem.Click += new EventHandler(NewSearch);
+            cmMinimized.Items.Add(minimizedItem);
 
-            openItemM = new ToolStripMenuItem("Background Search from Clipboard") { ShortcutKeyDisplayString = "Ctrl+C, Ctrl+B" };
-            openItemM.Click += new EventHandler(BackgroundSearch);
-            cmMinimized.Items.Add(openItemM);
+            minimizedItem = new ToolStripMenuItem("Background Search from Clipboard") { ShortcutKeyDisplayString = "Ctrl+C, Ctrl+B" };
+            minimizedItem.Click += new EventHandler(BackgroundSearch);
+            cmMinimized.Items.Add(minimizedItem);
 
             cmMinimized.Items.Add(new ToolStripSeparator());
 
@@ -254,9 +254,9 @@ namespace Evderen.PExplorer.UI.Dialogs
 
             cmMinimized.Items.Add(new ToolStripSeparator());
 
-            openItemM = new ToolStripMenuItem("Exit");
-            openItemM.Click += new EventHandler(nstmClose_Click);
-            cmMinimized.Items.Add(openItemM);
+            minimizedItem = new ToolStripMenuItem("Exit");
+            minimizedItem.Click += new EventHandler(nstmClose_Click);
+            cmMinimized.Items.Add(minimizedItem);
 
             cmMinimized.Opened += new EventHandler(menu_Opened);
         }
