@@ -107,14 +107,14 @@ namespace Evderen.PExplorer.UI.Util
             try
             {
                 // Any exception ends the loop and is only logged.
-                foreach (Process currentProcess in Process.GetProcessesByName(pnavigatorProcessName))
+                foreach (Process process in Process.GetProcessesByName(pnavigatorProcessName))
                 {
                     // The calling process has no window yet; setting the auto-reset event for it
                     // would leave the event set, so the running copy's next tray minimize would
                     // restore the window at once.
-                    if (currentProcess.Id == Process.GetCurrentProcess().Id)
+                    if (process.Id == Process.GetCurrentProcess().Id)
                         continue;
-                    IntPtr handle = currentProcess.MainWindowHandle;
+                    IntPtr handle = process.MainWindowHandle;
                     // A zero handle means the process shows no main window, so the request goes
                     // through the named event instead.
                     if (handle.ToInt32() == 0)
