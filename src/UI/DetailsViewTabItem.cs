@@ -444,21 +444,21 @@ namespace Evderen.PExplorer.UI
             byte[] img = Views[name].MyDisplay.Icon;
             if (img != null)
             {
-                System.IO.MemoryStream m = new System.IO.MemoryStream(img);
-                btn.NormalState = new Image { Source = BitmapFrame.Create(m), Width = 24 };
+                System.IO.MemoryStream normalStream = new System.IO.MemoryStream(img);
+                btn.NormalState = new Image { Source = BitmapFrame.Create(normalStream), Width = 24 };
 
                 byte[] highlight = Views[name].MyDisplay.GetIcon("highlight");
                 if (highlight != null)
                 {
-                    System.IO.MemoryStream m2 = new System.IO.MemoryStream(highlight);
-                    btn.HighlightedState = new Image { Source = BitmapFrame.Create(m2), Width = 24 };
+                    System.IO.MemoryStream highlightStream = new System.IO.MemoryStream(highlight);
+                    btn.HighlightedState = new Image { Source = BitmapFrame.Create(highlightStream), Width = 24 };
                 }
 
                 byte[] pressed = Views[name].MyDisplay.GetIcon("pressed");
                 if (pressed != null)
                 {
-                    System.IO.MemoryStream m3 = new System.IO.MemoryStream(pressed);
-                    btn.PressedState = new Image { Source = BitmapFrame.Create(m3), Width = 24 };
+                    System.IO.MemoryStream pressedStream = new System.IO.MemoryStream(pressed);
+                    btn.PressedState = new Image { Source = BitmapFrame.Create(pressedStream), Width = 24 };
                 }
 
                 btn.ToolTip = Views[name].MyDisplay.DisplayName;
