@@ -37,23 +37,23 @@ namespace Evderen.PExplorer.UI.Util
 
         internal delegate void NoArgsEventHandler();
 
-        private NoArgsEventHandler ak;
+        private NoArgsEventHandler settingsLoaded;
         internal event NoArgsEventHandler SettingsLoaded
         {
             add
             {
                 lock (this)
                 {
-                    // Handlers are kept in ak under a lock on this instance, so subscribing from
-                    // several threads does not lose a handler.
-                    this.ak += value;
+                    // Handlers are kept in settingsLoaded under a lock on this instance, so subscribing
+                    // from several threads does not lose a handler.
+                    this.settingsLoaded += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    this.ak -= value;
+                    this.settingsLoaded -= value;
                 }
             }
         }
@@ -125,7 +125,7 @@ namespace Evderen.PExplorer.UI.Util
 
                 LocalSC savedTabs = new LocalSC();
 
-                foreach (DetailsViewTabItem ti in tabDetails.Items as System.Collections.IEnumerable)
+                foreach (DetailsViewTabItem ti in tabDetails.Items)
                 {
                     string uri = ti.ActiveTreeArtifact.MyArtifact.Uri;
                     // Tabs are not deduplicated, so two tabs on the same artifact are both stored,
@@ -312,7 +312,7 @@ namespace Evderen.PExplorer.UI.Util
 
             // SettingsLoaded is raised on a thread pool thread, so handlers may start before
             // DisplayLoadedArtifacts runs.
-            System.Threading.Tasks.Task.Run(new Action(ak));
+            System.Threading.Tasks.Task.Run(new Action(settingsLoaded));
         }
 
         private void DisplayLoadedArtifacts()
@@ -339,8 +339,7 @@ namespace Evderen.PExplorer.UI.Util
             NewTabDelegate Del = new NewTabDelegate(mainApp.NewTab);
             // Dispatcher.Invoke runs mainApp.NewTab on the UI thread and waits, so the new tab can
             // be returned to a caller on any thread.
-            object retVal = mainApp.MainWindow.Dispatcher.Invoke(DispatcherPriority.Normal, Del, art);
-            return retVal as DetailsViewTabItem;
+            return mainApp.MainWindow.Dispatcher.Invoke(DispatcherPriority.Normal, Del, art) as DetailsViewTabItem;
         }
 
         private TreeArtifact toLoad;
